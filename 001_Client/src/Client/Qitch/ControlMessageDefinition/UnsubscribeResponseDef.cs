@@ -1,0 +1,20 @@
+namespace SelmeRen.Streamer.Client.Qitch.ControlMessageDefinition
+{
+    /// <summary>
+    /// 0..3 - Int Code
+    /// 4..43 - String Reason
+    /// 44..47 - Int RequestId
+    /// 48..51 - Int NumberOfUnsubscribedEntitlements
+    /// </summary>
+    internal class UnsubscribeResponseDef
+    {
+        public const int TYPEID = 104;
+
+        public const int CODE_OFFSET = 0;
+        public const int REASON_OFFSET = 4;
+        public const int REQUEST_ID_OFFSET = 44;
+        public const int NUMBER_OF_UNSUBSCRIBED_ENTITLEMENTS_OFFSET = 48;
+
+        public const int FIXED_LENGTH = 52;
+    }
+}

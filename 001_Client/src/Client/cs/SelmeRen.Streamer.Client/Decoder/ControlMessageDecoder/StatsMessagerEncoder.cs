@@ -1,0 +1,35 @@
+using System;
+
+using SelmeRen.Streamer.Message;
+using SelmeRen.Streamer.Message.Control;
+using SelmeRen.Streamer.Client;
+
+using SelmeRen.Streamer.Client.Qitch.Encoder;
+
+namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
+{
+	class StatsMessageEncoder : IDataEncoder
+	{
+
+		public StatsMessageEncoder()
+		{
+		}
+
+		public int Type() 
+		{
+			return 108;
+		}
+
+		public int Length(StreamMessage data) 
+		{
+			return 4;
+		}
+
+		public byte[] Encode(byte[] dst, int offset, StreamMessage data)
+		{
+			Qitch.Int32(dst, offset, ((StatsMessage)data).RequestId);
+
+			return dst;
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using SelmeRen.Streamer.Message.Marketdata;
+
+namespace SelmeRen.Streamer.Message.Marketdata
+{
+    public class Quote : MarketdataMessage
+    {
+        public Quote() : base()
+        {
+        }
+
+        public long? Timestamp { get; internal set; }
+
+        public char? AskCondition { get; internal set; }
+
+        public string AskExcode { get; internal set; }
+
+        public double? AskPrice { get; internal set; }
+
+        public double? AskSize { get; internal set; }
+
+        public char? BidCondition { get; internal set; }
+
+        public string BidExcode { get; internal set; }
+
+        public double? BidPrice { get; internal set; }
+
+        public double? BidSize { get; internal set; }
+
+        public char? Indicator { get; internal set; }
+
+        public int? SharesPerSizeUnit { get; internal set; }
+
+        public override string ToString()
+        {
+            return FMT.Fmt(this);
+        }
+
+    }
+}

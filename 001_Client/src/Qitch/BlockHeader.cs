@@ -1,0 +1,55 @@
+namespace SelmeRen.Streamer.Client.Qitch
+{
+    class BlockHeader
+    {
+        public const int LENGTH_OFFSET = 0;
+        public const int MESSAGECOUNT_OFFSET = 2;
+        public const int RESERVED_OFFSET = 3;
+        public const int SEQUENCE_OFFSET = 4;
+
+        public const int LENGTH = 8;
+        public static byte[] Length(byte[] dst, int offset, int val) 
+        {
+            ushort temp = System.Convert.ToUInt16(val);
+            dst[offset] = (byte)(temp >> 8);
+            dst[offset + 1] = (byte)temp;
+
+            return dst;
+        }
+
+        public static int Length(byte[] src, int offset)
+        {
+            return Bytes.Getshort(src, offset);
+        }
+
+        public static byte[] Messagecount(byte[] dst, int offset, int val) 
+        {
+            dst[offset + 2] = System.Convert.ToByte(val);
+
+            return dst;
+        }
+
+        public static byte Messagecount(byte[] src, int offset) 
+        {
+            return (byte)(src[offset + 2]);
+        }
+
+        public static byte[] Reserved(byte[] dst, int offset, byte val) 
+        { 
+            dst[offset + 3] = (byte)(val);
+
+            return dst;
+        }
+
+
+       public static byte[] Sequence(byte[] dst, int offset, long val)
+        {
+            return Qitch.UInt32(dst, offset + 4, (long)System.Convert.ToInt32(val));
+        }
+
+       public static long Sequence(byte[] src, int offset)
+        {
+            return Qitch.UInt32(src, offset + 4);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace SelmeRen.Streamer.Client.Qitch
+{
+    class MessageHeader
+    {
+        public const int LENGTH_OFFSET = 0;
+        public const int TYPE_OFFSET = 2;
+
+        public const int LENGTH = 3;
+
+        public static int Length(byte[] src, int offset)
+        {
+            return Bytes.Getshort(src, offset);
+        }
+
+        public static byte[] Length(byte[] dst, int offset, int val) 
+        {
+            short temp = System.Convert.ToInt16(val);
+            return Bytes.Putshort(dst, offset, temp);
+        }
+
+        public static int Type(byte[] src, int offset)
+        {
+            return src[offset + 2];
+        }
+
+        public static byte[] Type(byte[] dst, int offset, int val)
+        {
+            dst[offset + 2] = (byte)Convert.ToByte(val);
+            return dst;
+        }
+    }
+}

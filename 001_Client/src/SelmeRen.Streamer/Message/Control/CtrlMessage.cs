@@ -1,0 +1,9 @@
+namespace SelmeRen.Streamer.Message.Control
+{
+    public class CtrlMessage : StreamMessage
+    {
+        public CtrlMessage()
+        {
+        }
+    }
+}

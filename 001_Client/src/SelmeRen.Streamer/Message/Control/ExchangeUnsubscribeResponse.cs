@@ -1,0 +1,14 @@
+namespace SelmeRen.Streamer.Message.Control
+{
+    public class ExchangeUnsubscribeResponse : ResponseMessage
+    {
+        public ExchangeUnsubscribeResponse()
+        {
+        }
+
+        public override string ToString()
+        {
+            return FMT.Fmt(this);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using SelmeRen.Streamer.Message.Marketdata;
+
+namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
+{
+    class LimitUpLimitDownDecoder : IDataDecoder
+    {
+        #region IDataDecoder Members
+
+        public SelmeRen.Streamer.Message.StreamMessage Decode(byte[] src, int offset, int length)
+        {
+            var res = new LimitUpLimitDown();
+
+            res.LocateCode = Qitch.Int32(src, offset);
+            res.EffectiveTime = Qitch.Timestamp(src, offset + 5);
+            res.LowerLimit = Qitch.Dec8double(src, offset + 13);
+            res.UpperLimit = Qitch.Dec8double(src, offset + 21);
+            var flags = Qitch.Sbyte(src, offset + 4);
+            res.BidNotExecutable = (flags & 0x1) > 0;
+            res.AskNotExecutable = (flags & 0x2) > 0;
+
+            return res;
+        }
+
+        public int Type()
+        {
+            return 14;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelmeRen.Streamer.Client.Auth
+{
+    public interface AuthToken
+    {
+        string Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelmeRen.Streamer.Json
+{
+    interface Addable
+    {
+        void Add(object list, object value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelmeRen.Streamer.Json
+{
+    interface Instantiatable
+    {
+        object New();
+    }
+}

@@ -1,0 +1,4 @@
+namespace SelmeRen.Streamer.Json
+{
+    internal delegate T NewValue<T>();
+}

@@ -1,0 +1,4 @@
+namespace SelmeRen.Streamer.Json
+{
+    internal delegate void Setter<T, V>(T target, V value);
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SelmeRen.Streamer.Json
+{
+    interface WithProperties
+    {
+        object Property(String name);
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelmeRen.Streamer.Message.Control
+{
+    public enum ActionType
+    {
+        SUBSCRIBE,
+        UNSUBSCRIBE
+    }
+}

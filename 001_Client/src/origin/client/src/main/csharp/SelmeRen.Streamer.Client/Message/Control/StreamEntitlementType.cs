@@ -1,0 +1,15 @@
+namespace SelmeRen.Streamer.Message.Control
+{
+    public enum StreamEntitlementType
+    {
+        RT,
+        RTO,
+        RTN,
+        RTB,
+        DL,
+        DLO,
+        DLN,
+        RTQ,
+        NA
+    }
+}

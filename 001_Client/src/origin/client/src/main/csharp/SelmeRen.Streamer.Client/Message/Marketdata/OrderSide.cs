@@ -1,0 +1,8 @@
+namespace SelmeRen.Streamer.Message.Marketdata
+{
+    public enum OrderSide
+    {
+        BUYSIDE,
+        SELLSIDE
+    }
+}

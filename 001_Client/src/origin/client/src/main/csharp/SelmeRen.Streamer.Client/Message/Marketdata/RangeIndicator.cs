@@ -1,0 +1,10 @@
+namespace SelmeRen.Streamer.Message.Marketdata
+{
+    public enum RangeIndicator
+    {
+        BUYSIDE,
+        SELLSIDE,
+        INRANGE,
+        UNKNOWN
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelmeRen.Streamer.Message.Marketdata
+{
+    public enum Tick
+    {
+        UP, 
+        DOWN,
+        NONE
+    }
+}

@@ -1,0 +1,14 @@
+namespace SelmeRen.Streamer.Client
+{
+    public enum STATE {
+        NEW,
+        OPENING,
+        OPEN,
+        REOPENING,
+        CLOSING,
+        CLOSED,
+        BROKEN
+    }
+    
+   
+}
