@@ -522,7 +522,7 @@ namespace SelmeRen.Streamer.Client
 
         private void OnTransortText(char[] text)
         {
-            List<char[]> frames = framedecoder.Decode(text);
+            List<char[]> frames = framedecoder.Decode(text, 0);
             if (frames == null)
             {
                 return;

@@ -68,7 +68,7 @@ namespace SelmeRen.Streamer.Client.Auth
 			req.ContentLength = jsonBytes.Length;
 
 			// Send to request
-			Stream requestStream = req.GetRequestStream();
+			System.IO.Stream requestStream = req.GetRequestStream();
 			requestStream.Write(jsonBytes, 0, jsonBytes.Length);
 			requestStream.Close();
 			
@@ -84,7 +84,7 @@ namespace SelmeRen.Streamer.Client.Auth
 					if (resp.StatusCode != HttpStatusCode.OK)
 						throw new AuthException("Authentication failed.");
 					
-					Stream stream = resp.GetResponseStream();
+					System.IO.Stream stream = resp.GetResponseStream();
 					
 					char[] jsonResponseRaw = new StreamReader(stream).ReadToEnd().ToCharArray();
 					

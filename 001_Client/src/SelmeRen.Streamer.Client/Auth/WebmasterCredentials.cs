@@ -3,6 +3,13 @@ using System.Text;
 namespace SelmeRen.Streamer.Client.Auth
 {
 	/// <summary>
+	/// Base of the credentials a stream is opened with.
+	/// </summary>
+	public abstract class AuthCredentials
+	{
+	}
+
+	/// <summary>
 	/// Represents a set of credentials in order to authenticate with the streamer.
 	/// </summary>
 	public class WebmasterCredentials : AuthCredentials

@@ -1,9 +1,7 @@
 using System;
 using System.Text;
-using SelmeRen.Util;
 using SelmeRen.Streamer.Message.Marketdata;
 using SelmeRen.Streamer.Message.Control;
-using SelmeRen.Streamer.Message.Shared;
 using SelmeRen.Streamer.Client.Util;
 
 namespace SelmeRen.Streamer.Client.Qitch

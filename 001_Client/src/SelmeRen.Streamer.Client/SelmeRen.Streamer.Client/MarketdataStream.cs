@@ -6,8 +6,6 @@ using SelmeRen.Streamer.Logging;
 using SelmeRen.Streamer.Message;
 using SelmeRen.Streamer.Message.Control;
 using SelmeRen.Streamer.Message.Marketdata;
-using SelmeRen.Streamer.Client.Config;
-using SelmeRen.Streamer.Client.Marketdata;
 using SelmeRen.Streamer.Client.Auth;
 using SelmeRen.Streamer.Client.MessageProcessing;
 using SelmeRen.Streamer.Client.MessageProcessing.Stats;

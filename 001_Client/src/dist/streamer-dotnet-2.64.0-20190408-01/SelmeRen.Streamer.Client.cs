@@ -441,6 +441,10 @@ namespace SelmeRen.Streamer.Client
         }
     }
 
+    public abstract class TransportConfig
+    {
+    }
+
     public class HttpStreamingTransportConfig : TransportConfig
     {
         public const int OPENTIMEOUT_MS_DEFAULT = 15 * 1000;

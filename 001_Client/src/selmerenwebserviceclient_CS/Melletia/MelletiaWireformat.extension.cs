@@ -35,6 +35,8 @@ namespace SelmeRen.Streamer.Melletia
 
         public static readonly int CONDITIONS_LENGTH    = 6;
 
+        public static readonly int BYTE_LENGTH          = 1;
+
         private static readonly byte NULL_BYTE          = 0;
 
         private static readonly byte NULL_CHAR          = 255;

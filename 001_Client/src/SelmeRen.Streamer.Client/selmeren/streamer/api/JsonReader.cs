@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SelmeRen.Streamer.Json.Parser;
-using ValueType = JSON.ValueType;
+using ValueType = SelmeRen.Streamer.Json.JSON.ValueType;
 
 namespace SelmeRen.Streamer.Json
 {

@@ -1,4 +1,4 @@
-using SelmeRen.Streamer.Client.Stream;
+using static SelmeRen.Streamer.Client.Stream;
 using SelmeRen.Streamer.Client.Transport;
 using SelmeRen.Streamer.Logging;
 using SelmeRen.Streamer.Message;

@@ -6,6 +6,8 @@ using SelmeRen.Streamer.Client.Transport;
 using SelmeRen.Streamer.Message;
 using SelmeRen.Streamer.Message.Control;
 using SelmeRen.Streamer.SMessage;
+using ControlMessageDecoder = SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder;
+using DataEncoder = SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder;
 
 namespace SelmeRen.Streamer.Client.Request
 {

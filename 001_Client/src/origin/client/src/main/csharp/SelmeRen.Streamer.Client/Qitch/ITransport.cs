@@ -1,7 +1,6 @@
 using System;
 using SelmeRen.Streamer.Logging;
 using System.Collections.Generic;
-using SelmeRen.Streamer.Msg.Utils;
 
 namespace SelmeRen.Streamer.Client.Transport
 {
