@@ -1,0 +1,364 @@
+// Stand-in for SelmeRen's streaming server (see README): a small HTTPS server that speaks the wire the
+// client reads and writes (shared/WIRE.md), serving the records of a feed file. Not the real service.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+
+namespace StreamerServer
+{
+    public class ServerOptions
+    {
+        public int Port = 0;
+        public string CertFile = "streamer-cert.pem";
+        public string FeedFile = Path.Combine(AppContext.BaseDirectory, "feed.txt");
+        public int FlowControlCheckInterval = 5;
+        public int MaxEntitlementsPerSubscription = 250;
+        public int SymbolLimit = 100;
+        public int MaxConnections = 10;
+        public int DataIntervalMs = 1000;
+    }
+
+    public class StandInServer : IDisposable
+    {
+        public const int HEARTBEAT_MS = 1000;
+
+        private readonly ServerOptions options;
+        private readonly Feed feed;
+        private readonly ConcurrentDictionary<string, Connection> connections = new ConcurrentDictionary<string, Connection>();
+        private WebApplication app;
+        private int nextTrackingId;
+
+        public StandInServer(ServerOptions options)
+        {
+            this.options = options;
+            this.feed = new Feed(options.FeedFile);
+        }
+
+        public int Port { get; private set; }
+        public X509Certificate2 Certificate { get; private set; }
+
+        public void Start()
+        {
+            Certificate = MakeCertificate();
+            File.WriteAllText(options.CertFile, Certificate.ExportCertificatePem() + "\n");
+
+            WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, options.Port, l => l.UseHttps(Certificate)));
+            app = builder.Build();
+            app.Run(Handle);
+            app.StartAsync().Wait();
+            Port = new Uri(app.Urls.First()).Port;
+        }
+
+        public void Dispose()
+        {
+            foreach (Connection c in connections.Values)
+            {
+                c.Done.Cancel();
+            }
+            if (app != null)
+            {
+                app.StopAsync().Wait();
+                app = null;
+            }
+        }
+
+        private static X509Certificate2 MakeCertificate()
+        {
+            using (RSA key = RSA.Create(2048))
+            {
+                CertificateRequest req = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                SubjectAlternativeNameBuilder san = new SubjectAlternativeNameBuilder();
+                san.AddDnsName("localhost");
+                san.AddIpAddress(IPAddress.Loopback);
+                req.CertificateExtensions.Add(san.Build());
+                req.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+                using (X509Certificate2 cert = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30)))
+                {
+                    return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
+                }
+            }
+        }
+
+        private async Task Handle(HttpContext ctx)
+        {
+            string transport = ctx.Request.Headers["X-Atmosphere-Transport"];
+            string tid = ctx.Request.Headers["X-Atmosphere-tracking-id"];
+            Connection conn;
+            if (transport == "streaming")
+            {
+                await Open(ctx);
+            }
+            else if (transport == "polling" && tid != null && connections.TryGetValue(tid, out conn))
+            {
+                byte[] body;
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    await ctx.Request.Body.CopyToAsync(ms);
+                    body = ms.ToArray();
+                }
+                await OnRequest(conn, Encoding.UTF8.GetString(body));
+            }
+            else if (transport == "close")
+            {
+                if (tid != null && connections.TryGetValue(tid, out conn))
+                {
+                    conn.Done.Cancel();
+                }
+            }
+            else
+            {
+                ctx.Response.StatusCode = 404;
+            }
+        }
+
+        private static string AuthToken(HttpRequest req)
+        {
+            foreach (string name in new[] { "X-Stream-Sid", "X-Stream-Wmid", "Authorization" })
+            {
+                string v = req.Headers[name];
+                if (!string.IsNullOrEmpty(v))
+                {
+                    return v;
+                }
+            }
+            return null;
+        }
+
+        private async Task Open(HttpContext ctx)
+        {
+            Connection conn = new Connection(ctx.Response, "t" + Interlocked.Increment(ref nextTrackingId));
+            conn.Token = AuthToken(ctx.Request);
+            ctx.Response.Headers["X-Atmosphere-tracking-id"] = conn.Tid;
+            ctx.Response.ContentType = "text/plain";
+            await ctx.Response.StartAsync();
+            await conn.SendFrame(conn.Tid + "|");
+
+            if (conn.Token == null)
+            {
+                await conn.SendJson("{\"@T\":\"C5\",\"code\":401,\"reason\":\"Unauthorized\"" + ConnectMembers() + "}", 0);
+                return;
+            }
+
+            connections[conn.Tid] = conn;
+            await conn.SendJson("{\"@T\":\"C5\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + "}", 0);
+            CancellationToken done = CancellationTokenSource.CreateLinkedTokenSource(conn.Done.Token, ctx.RequestAborted).Token;
+            try
+            {
+                await Task.WhenAll(
+                    Every(HEARTBEAT_MS, done, () => conn.SendJson("{\"@T\":\"C1\",\"timestamp\":" + Now() + "}", 0)),
+                    Every(options.DataIntervalMs, done, () => SendData(conn, conn.Subscriptions.Keys.ToList())));
+            }
+            finally
+            {
+                connections.TryRemove(conn.Tid, out conn);
+            }
+        }
+
+        private string ConnectMembers()
+        {
+            return ",\"requestId\":0,\"version\":\"1\",\"flowControlCheckInterval\":" + options.FlowControlCheckInterval
+                + ",\"serverInstance\":\"stand-in\",\"conflationMs\":0,\"rejectExcessiveConnection\":false,\"maxEntitlementsPerSubscription\":"
+                + options.MaxEntitlementsPerSubscription;
+        }
+
+        private static async Task Every(int ms, CancellationToken done, Func<Task> action)
+        {
+            while (!done.IsCancellationRequested)
+            {
+                try
+                {
+                    await Task.Delay(ms, done);
+                    await action();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+            }
+        }
+
+        private static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        private async Task SendData(Connection conn, List<string> subscriptionKeys)
+        {
+            foreach (string key in subscriptionKeys)
+            {
+                string[] symbolType = key.Split('|');
+                foreach (FeedRecord r in feed.Of(symbolType[0], KindOf(symbolType[1])))
+                {
+                    await conn.SendMarketdata(feed.Melletia(r));
+                }
+            }
+        }
+
+        private static string KindOf(string marketdataType)
+        {
+            switch (marketdataType)
+            {
+                case "Quote_L1": return "Quote";
+                case "PriceData": return "PriceData";
+                case "ORDERBOOK": return "BookOrder";
+                default: return null;
+            }
+        }
+
+        private async Task OnRequest(Connection conn, string smessage)
+        {
+            // type|sequence|timestamp|id|encoding|mimetype|payload
+            int start = 0;
+            string[] header = new string[6];
+            for (int i = 0; i < 6; i++)
+            {
+                int end = smessage.IndexOf('|', start);
+                header[i] = smessage.Substring(start, end - start);
+                start = end + 1;
+            }
+            int id = int.Parse(header[3]);
+            using (JsonDocument doc = JsonDocument.Parse(smessage.Substring(start)))
+            {
+                JsonElement json = doc.RootElement;
+                switch (json.GetProperty("@T").GetString())
+                {
+                    case "C2":
+                        await Subscribe(conn, id, json.GetProperty("action").GetString() == "SUBSCRIBE",
+                            json.GetProperty("symbols").EnumerateArray().Select(e => e.GetString()).ToList(),
+                            json.GetProperty("types").EnumerateArray().Select(e => e.GetString()).ToList());
+                        break;
+                    case "C12":
+                        await Stats(conn, id);
+                        break;
+                }
+            }
+        }
+
+        private async Task Subscribe(Connection conn, int id, bool subscribe, List<string> symbols, List<string> types)
+        {
+            List<string> invalid = new List<string>();
+            List<string> rejected = new List<string>();
+            List<string> added = new List<string>();
+            StringBuilder entitlements = new StringBuilder();
+            foreach (string symbol in symbols)
+            {
+                if (!feed.Symbols.ContainsKey(symbol))
+                {
+                    invalid.Add(symbol);
+                    continue;
+                }
+                if (subscribe && !conn.L1Symbols().Contains(symbol) && conn.L1Symbols().Count >= options.SymbolLimit)
+                {
+                    rejected.Add(symbol);
+                    continue;
+                }
+                foreach (string type in types)
+                {
+                    string key = symbol + "|" + type;
+                    if (subscribe)
+                    {
+                        conn.Subscriptions[key] = true;
+                        added.Add(key);
+                    }
+                    else
+                    {
+                        bool ignored;
+                        conn.Subscriptions.TryRemove(key, out ignored);
+                    }
+                    entitlements.Append(entitlements.Length == 0 ? "" : ",")
+                        .Append("{\"symbol\":\"").Append(symbol).Append("\",\"marketdatatype\":\"").Append(type).Append("\",\"entitlement\":\"RT\"}");
+                }
+            }
+
+            if (subscribe)
+            {
+                await conn.SendJson("{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"entitlements\":[" + entitlements
+                    + "],\"invalidSymbols\":" + JsonSerializer.Serialize(invalid) + ",\"rejectedSymbols\":" + JsonSerializer.Serialize(rejected) + "}", id);
+                await SendData(conn, added);
+            }
+            else
+            {
+                await conn.SendJson("{\"@T\":\"C4\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"unsubscribed\":[" + entitlements + "]}", id);
+            }
+        }
+
+        private async Task Stats(Connection conn, int id)
+        {
+            int l1 = conn.L1Symbols().Count;
+            int l2 = conn.Subscriptions.Keys.Where(k => k.EndsWith("|ORDERBOOK")).Count();
+            await conn.SendJson("{\"@T\":\"C13\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id
+                + ",\"numberOfSubscribedSymbolsL1\":" + l1 + ",\"numberOfAvailableSymbolsL1\":" + (options.SymbolLimit - l1)
+                + ",\"numberOfSubscribedSymbolsL2\":" + l2 + ",\"numberOfAvailableSymbolsL2\":" + (options.SymbolLimit - l2)
+                + ",\"numberOfOpenedConnections\":" + connections.Count + ",\"numberOfAvailableConnections\":" + (options.MaxConnections - connections.Count)
+                + ",\"numberOfSubscribedExchanges\":0}", id);
+        }
+
+        private class Connection
+        {
+            private readonly HttpResponse response;
+            private readonly SemaphoreSlim writing = new SemaphoreSlim(1);
+            private long sequence;
+
+            public readonly string Tid;
+            public readonly CancellationTokenSource Done = new CancellationTokenSource();
+            public readonly ConcurrentDictionary<string, bool> Subscriptions = new ConcurrentDictionary<string, bool>();
+            public string Token;
+
+            public Connection(HttpResponse response, string tid)
+            {
+                this.response = response;
+                Tid = tid;
+            }
+
+            public List<string> L1Symbols()
+            {
+                return Subscriptions.Keys.Where(k => !k.EndsWith("|ORDERBOOK")).Select(k => k.Split('|')[0]).Distinct().ToList();
+            }
+
+            public Task SendJson(string json, int id)
+            {
+                return SendMessage('N', 'J', id, json);
+            }
+
+            public Task SendMarketdata(byte[] melletia)
+            {
+                return SendMessage('B', 'M', 0, Convert.ToBase64String(melletia));
+            }
+
+            private Task SendMessage(char encoding, char mimetype, int id, string payload)
+            {
+                return SendFrame("D|" + Interlocked.Increment(ref sequence) + "|" + Now() + "|" + id + "|" + encoding + "|" + mimetype + "|" + payload);
+            }
+
+            public async Task SendFrame(string content)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(content.Length + "|" + content);
+                await writing.WaitAsync();
+                try
+                {
+                    await response.Body.WriteAsync(bytes, 0, bytes.Length);
+                    await response.Body.FlushAsync();
+                }
+                finally
+                {
+                    writing.Release();
+                }
+            }
+        }
+    }
+}
