@@ -1,6 +1,5 @@
 // Stand-in for SelmeRen's streaming server (see README): the console start. Not the real service.
 using System;
-using System.Threading;
 
 namespace StreamerServer
 {
@@ -31,7 +30,7 @@ namespace StreamerServer
             {
                 server.Start();
                 Console.WriteLine("Stand-in streamer listening on https://localhost:{0}/cache/stream/v1 (certificate: {1})", server.Port, o.CertFile);
-                Thread.Sleep(Timeout.Infinite);
+                server.WaitForShutdown();
             }
         }
     }

@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace StreamerServer
@@ -64,6 +65,12 @@ namespace StreamerServer
             Port = new Uri(app.Urls.First()).Port;
         }
 
+        /// <summary>Blocks until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+        public void WaitForShutdown()
+        {
+            app.WaitForShutdown();
+        }
+
         public void Dispose()
         {
             foreach (Connection c in connections.Values)
@@ -74,6 +81,16 @@ namespace StreamerServer
             {
                 app.StopAsync().Wait();
                 app = null;
+            }
+        }
+
+        /// <summary>Closes every client's connection with a C6 connection close carrying the code.</summary>
+        public void CloseConnections(int code, string reason)
+        {
+            foreach (Connection c in connections.Values)
+            {
+                c.SendJson("{\"@T\":\"C6\",\"code\":" + code + ",\"reason\":\"" + reason + "\"}", 0).Wait();
+                c.Done.Cancel();
             }
         }
 

@@ -392,6 +392,7 @@ namespace SelmeRenBridge
 		void HandleError(Exception e)
 		{
 			errorCount++;
+			errorCallback(e.Message);
 			ShutDown();
 		}
 	}
