@@ -31,6 +31,9 @@ namespace StreamerServer
         private static readonly Dictionary<string, Layout> MELLETIA = new Dictionary<string, Layout>
         {
             { "Quote", new Layout(19, 68, "BidPrice:P30 BidSize:I35/67 BidExcode:S39/5 AskPrice:P44 AskSize:I49/66 AskExcode:S53/5 Indicator:C58 TickIndicator:C59 SharesPerSizeUnit:N60 BidCondition:C64 AskCondition:C65") },
+            { "BookOrder", new Layout(6, 82, "MarketMakerId:S30/4 OrderId:S34/21 OrderSide:C55 Price:P56 Size:N61 IsDisplay:B65 LastUpdate:L66 Flags:N74 OrderChangeType:C78") },
+            { "Trade", new Layout(24, 89, "Price:P30 Size:I35/86 Indicator:C39 Tick:C40 AccumulatedVolume:J41/87 SequenceNumber:N49 Flags:N53 BuyerId:S57/4 SellerId:S61/4 RangeIndicator:C66 MatchId:L67 Vwap:P75 OrderExecutions:B88") },
+            { "Alert", new Layout(102, 46, "AlertId:L30 TriggerValue:D38") },
             { "PriceData", new Layout(37, 168, "Last:P30 PreviousClose:P35 Open:P40 High:P45 Low:P50 AccumulatedVolume:J55/163 LastTradeTime:L63 Tick:C71 LastTradeSize:I72/167 VwapTradeValue:P76 Close:P81 TradeCount:L86 PreMarketLast:P94 PreMarketTradeTime:L99 PreMarketVolume:J107/164 PostMarketLast:P115 PostMarketLastTradeTime:L120 PostMarketVolume:J128/165 AccumulatedPrice:P136 HaltIndicator:C141 HaltStatus:B142 RegSHOStatus:C143 VwapVolume:J144/166 AccumulatedTradeValue:P152 Flags:B157 LastTradeExcode:S158/5") },
         };
 

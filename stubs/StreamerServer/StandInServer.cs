@@ -30,6 +30,9 @@ namespace StreamerServer
         public int SymbolLimit = 100;
         public int MaxConnections = 10;
         public int DataIntervalMs = 1000;
+        public int AuthPort = 0;
+        public string AuthUser = "user";
+        public string AuthPassword = "password";
     }
 
     public class StandInServer : IDisposable
@@ -58,11 +61,18 @@ namespace StreamerServer
 
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
-            builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, options.Port, l => l.UseHttps(Certificate)));
+            builder.WebHost.ConfigureKestrel(k =>
+            {
+                k.Listen(IPAddress.Loopback, options.Port, l => l.UseHttps(Certificate));
+                if (options.AuthPort != 0)
+                {
+                    k.Listen(IPAddress.Loopback, options.AuthPort, l => l.UseHttps(Certificate));
+                }
+            });
             app = builder.Build();
             app.Run(Handle);
             app.StartAsync().Wait();
-            Port = new Uri(app.Urls.First()).Port;
+            Port = new Uri(app.Urls.First(u => new Uri(u).Port != options.AuthPort)).Port;
         }
 
         /// <summary>Blocks until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
@@ -116,7 +126,11 @@ namespace StreamerServer
             string transport = ctx.Request.Headers["X-Atmosphere-Transport"];
             string tid = ctx.Request.Headers["X-Atmosphere-tracking-id"];
             Connection conn;
-            if (transport == "streaming")
+            if (ctx.Request.Path.StartsWithSegments("/auth/p/authenticate/v0"))
+            {
+                await Authenticate(ctx);
+            }
+            else if (transport == "streaming")
             {
                 await Open(ctx);
             }
@@ -140,6 +154,18 @@ namespace StreamerServer
             else
             {
                 ctx.Response.StatusCode = 404;
+            }
+        }
+
+        // Stand-in for the enduser sign-in service: a sid for the user and password the stand-in was started with.
+        private async Task Authenticate(HttpContext ctx)
+        {
+            using (JsonDocument doc = await JsonDocument.ParseAsync(ctx.Request.Body))
+            {
+                JsonElement req = doc.RootElement;
+                bool ok = req.GetProperty("username").GetString() == options.AuthUser && req.GetProperty("password").GetString() == options.AuthPassword;
+                await ctx.Response.WriteAsync("{\"@c\":\".AuthenticateEnduserResponse\",\"code\":{\"value\":" + (ok ? "0,\"name\":\"OK\"" : "1,\"name\":\"FAILED\"")
+                    + "}" + (ok ? ",\"sid\":\"sid-" + req.GetProperty("username").GetString() + "\",\"ssid\":\"ssid\"" : "") + "}");
             }
         }
 
@@ -178,7 +204,8 @@ namespace StreamerServer
             {
                 await Task.WhenAll(
                     Every(HEARTBEAT_MS, done, () => conn.SendJson("{\"@T\":\"C1\",\"timestamp\":" + Now() + "}", 0)),
-                    Every(options.DataIntervalMs, done, () => SendData(conn, conn.Subscriptions.Keys.ToList())));
+                    Every(options.DataIntervalMs, done, () => Send(conn, Subscribed(conn.Subscriptions.Keys.ToList())
+                        .Concat(conn.Exchanges.Keys.SelectMany(ExchangeTrades)).Concat(conn.AlertsOn ? Alerts(conn) : new FeedRecord[0]))));
             }
             finally
             {
@@ -214,16 +241,27 @@ namespace StreamerServer
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
-        private async Task SendData(Connection conn, List<string> subscriptionKeys)
+        private async Task Send(Connection conn, IEnumerable<FeedRecord> records)
         {
-            foreach (string key in subscriptionKeys)
+            foreach (FeedRecord r in records.ToList())
             {
-                string[] symbolType = key.Split('|');
-                foreach (FeedRecord r in feed.Of(symbolType[0], KindOf(symbolType[1])))
-                {
-                    await conn.SendMarketdata(feed.Melletia(r));
-                }
+                await conn.SendMarketdata(feed.Melletia(r));
             }
+        }
+
+        private IEnumerable<FeedRecord> Subscribed(List<string> subscriptionKeys)
+        {
+            return subscriptionKeys.SelectMany(key => feed.Of(key.Split('|')[0], KindOf(key.Split('|')[1])));
+        }
+
+        private IEnumerable<FeedRecord> ExchangeTrades(string exchange)
+        {
+            return feed.Records.Where(r => r.Kind == "Trade" && feed.Symbols[r.Symbol].Get("Excode") == exchange);
+        }
+
+        private IEnumerable<FeedRecord> Alerts(Connection conn)
+        {
+            return conn.Subscriptions.Keys.Select(k => k.Split('|')[0]).Distinct().SelectMany(symbol => feed.Of(symbol, "Alert"));
         }
 
         private static string KindOf(string marketdataType)
@@ -261,6 +299,23 @@ namespace StreamerServer
                         break;
                     case "C12":
                         await Stats(conn, id);
+                        break;
+                    case "C14":
+                        await Exchange(conn, id, json.GetProperty("action").GetString() == "SUBSCRIBE", json.GetProperty("exchange").GetString());
+                        break;
+                    case "C19":
+                        string operation = json.GetProperty("operation").GetString();
+                        conn.AlertsOn = operation != "unsubscribe";
+                        await conn.SendJson("{\"@T\":\"C20\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"operation\":\"" + operation + "\"}", id);
+                        break;
+                    case "C41":
+                        JsonElement authParams = json.GetProperty("authParams");
+                        bool ok = authParams.GetProperty("previousToken").GetString() == conn.Token;
+                        if (ok)
+                        {
+                            conn.Token = authParams.GetProperty("oauthToken").GetString();
+                        }
+                        await conn.SendJson("{\"@T\":\"C42\",\"code\":" + (ok ? "200,\"reason\":\"OK\"" : "401,\"reason\":\"Unauthorized\"") + ",\"requestId\":" + id + "}", id);
                         break;
                 }
             }
@@ -306,11 +361,29 @@ namespace StreamerServer
             {
                 await conn.SendJson("{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"entitlements\":[" + entitlements
                     + "],\"invalidSymbols\":" + JsonSerializer.Serialize(invalid) + ",\"rejectedSymbols\":" + JsonSerializer.Serialize(rejected) + "}", id);
-                await SendData(conn, added);
+                await Send(conn, Subscribed(added));
             }
             else
             {
                 await conn.SendJson("{\"@T\":\"C4\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"unsubscribed\":[" + entitlements + "]}", id);
+            }
+        }
+
+        private async Task Exchange(Connection conn, int id, bool subscribe, string exchange)
+        {
+            bool ignored;
+            if (subscribe)
+            {
+                conn.Exchanges[exchange] = true;
+            }
+            else
+            {
+                conn.Exchanges.TryRemove(exchange, out ignored);
+            }
+            await conn.SendJson("{\"@T\":\"" + (subscribe ? "C15" : "C16") + "\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + "}", id);
+            if (subscribe)
+            {
+                await Send(conn, ExchangeTrades(exchange));
             }
         }
 
@@ -322,7 +395,7 @@ namespace StreamerServer
                 + ",\"numberOfSubscribedSymbolsL1\":" + l1 + ",\"numberOfAvailableSymbolsL1\":" + (options.SymbolLimit - l1)
                 + ",\"numberOfSubscribedSymbolsL2\":" + l2 + ",\"numberOfAvailableSymbolsL2\":" + (options.SymbolLimit - l2)
                 + ",\"numberOfOpenedConnections\":" + connections.Count + ",\"numberOfAvailableConnections\":" + (options.MaxConnections - connections.Count)
-                + ",\"numberOfSubscribedExchanges\":0}", id);
+                + ",\"numberOfSubscribedExchanges\":" + conn.Exchanges.Count + "}", id);
         }
 
         private class Connection
@@ -334,7 +407,9 @@ namespace StreamerServer
             public readonly string Tid;
             public readonly CancellationTokenSource Done = new CancellationTokenSource();
             public readonly ConcurrentDictionary<string, bool> Subscriptions = new ConcurrentDictionary<string, bool>();
-            public string Token;
+            public readonly ConcurrentDictionary<string, bool> Exchanges = new ConcurrentDictionary<string, bool>();
+            public volatile bool AlertsOn;
+            public volatile string Token;
 
             public Connection(HttpResponse response, string tid)
             {

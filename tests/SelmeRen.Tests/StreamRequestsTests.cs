@@ -1,0 +1,148 @@
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using SelmeRen.Streamer.Client;
+using SelmeRen.Streamer.Client.Auth;
+using SelmeRen.Streamer.Message.Control;
+using SelmeRen.Streamer.Message.Marketdata;
+using StreamerServer;
+using Xunit;
+
+namespace SelmeRen.Tests
+{
+    public class StreamRequestsTests
+    {
+        private readonly ConcurrentQueue<MarketdataMessage> received = new ConcurrentQueue<MarketdataMessage>();
+
+        private void AssertStops<T>() where T : MarketdataMessage
+        {
+            Thread.Sleep(200);
+            int count = received.OfType<T>().Count();
+            Thread.Sleep(1000);
+            Assert.Equal(count, received.OfType<T>().Count());
+        }
+
+        [Fact]
+        public void SubscribedExchangeSendsItsTradesUntilUnsubscribed()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                MarketdataStream stream = StandIn.Open(server);
+                stream.OnMessage = received.Enqueue;
+                MarketdataStream.ExchangeSubscriptionOptions options = new MarketdataStream.ExchangeSubscriptionOptions();
+
+                Assert.Equal(200, stream.SubscribeExchange("NSD", options).Code);
+                Assert.True(StandIn.Until(() => received.OfType<Trade>().Count() >= 2));
+                Assert.All(received.OfType<Trade>(), t => Assert.Equal("AAPL", t.Symbol));
+                Trade trade = received.OfType<Trade>().First();
+                Assert.Equal("NSD", trade.Excode);
+                Assert.Equal(189.53, trade.Price);
+                Assert.Equal(200, trade.Size);
+                Assert.Equal(77, trade.SequenceNumber);
+                Assert.Equal("GSCO", trade.BuyerId);
+                Assert.Equal(9001, trade.MatchId);
+
+                Assert.Equal(200, stream.UnsubscribeExchange("NSD", options).Code);
+                AssertStops<Trade>();
+
+                Assert.Equal(200, stream.SubscribeExchangeAsync("NYE", options).Result.Code);
+                Assert.True(StandIn.Until(() => received.OfType<Trade>().Any(t => t.Symbol == "IBM")));
+                Assert.Equal(200, stream.UnsubscribeExchangeAsync("NYE", options).Result.Code);
+                stream.Close();
+            }
+        }
+
+        [Fact]
+        public void AlertsArriveWhileSubscribed()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                MarketdataStream stream = StandIn.Open(server);
+                stream.OnMessage = received.Enqueue;
+                stream.Subscribe(new[] { "AAPL" }, new[] { MarketdataType.Quote_L1 });
+                MarketdataStream.AlertSubscriptionOptions options = new MarketdataStream.AlertSubscriptionOptions();
+
+                Assert.Equal("subscribe", stream.SubUnsubAlert("subscribe", options).Operation);
+                Assert.True(StandIn.Until(() => received.OfType<Alert>().Any()));
+                Alert alert = received.OfType<Alert>().First();
+                Assert.Equal("AAPL", alert.Symbol);
+                Assert.Equal(42, alert.AlertId);
+                Assert.Equal(190.5, alert.TriggerValue);
+                Assert.Equal(1700000003000, alert.Timestamp);
+
+                Assert.Equal("unsubscribe", stream.SubUnsubAlertAsync("unsubscribe", options).Result.Operation);
+                AssertStops<Alert>();
+                stream.Close();
+            }
+        }
+
+        [Fact]
+        public void OrderBookSubscriptionSplitByTheEntitlementLimitCombinesTheResponses()
+        {
+            using (StandInServer server = StandIn.Start(o => o.MaxEntitlementsPerSubscription = 4))
+            {
+                MarketdataStream stream = StandIn.Open(server);
+                stream.OnMessage = received.Enqueue;
+
+                SubscribeResponse response = stream.Subscribe(new[] { "AAPL:CC", "MSFT", "IBM" }, new[] { MarketdataType.ORDERBOOK });
+
+                Assert.Equal(new[] { "AAPL:CC", "MSFT", "IBM" }, response.Subscribed.Select(e => e.Symbol));
+                Assert.All(response.Subscribed, e => Assert.Equal(MarketdataType.ORDERBOOK, e.Marketdatatype));
+                Assert.True(StandIn.Until(() => received.OfType<BookOrder>().Select(b => b.Symbol).Distinct().Count() == 2));
+                BookOrder order = received.OfType<BookOrder>().First(b => b.Symbol == "AAPL:CC");
+                Assert.Equal(189.48, order.Price);
+                Assert.Equal(500, order.Size);
+                Assert.Equal(OrderSide.BUYSIDE, order.OrderSide);
+                Assert.Equal("ord-1", order.OrderId);
+                Assert.Equal("NSDQ", order.MarketMakerId);
+                Assert.Equal(3, stream.GetSessionStats().NumberOfSubscribedSymbolsL2);
+                stream.Close();
+            }
+        }
+
+        [Fact]
+        public void OAuthTokenIsReplacedOnlyWithTheRightPreviousToken()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                MarketdataStream stream = StandIn.Open(server, null, new OAuthTokenCredentials("token-1"));
+                MarketdataStream.AuthTokenOptions options = new MarketdataStream.AuthTokenOptions();
+
+                Assert.Equal(200, stream.UpdateOAuthToken("token-2", "token-1", options).Code);
+                Assert.Equal(401, stream.UpdateOAuthTokenAsync("token-3", "token-1", options).Result.Code);
+                Assert.Equal(200, stream.UpdateOAuthTokenAsync("token-3", "token-2", options).Result.Code);
+                stream.Close();
+            }
+        }
+
+        [Fact]
+        public void StreamOpensWithEveryKindOfCredentials()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                foreach (AuthCredentials credentials in new AuthCredentials[] {
+                    new WebmasterCredentials("1234"), new TokenCredentials("token-1", "1234"), new OAuthTokenCredentials("token-1") })
+                {
+                    MarketdataStream stream = StandIn.Open(server, null, credentials);
+                    Assert.Equal(STATE.OPEN, stream.State);
+                    stream.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void EnduserSignsInThroughTheAuthServiceAndIsRefusedWithAWrongPassword()
+        {
+            using (StandInServer server = StandIn.Start(o => o.AuthPort = 443))
+            {
+                StreamConfig config = new StreamConfig().Auth(new AuthConfig().Host("localhost"));
+                MarketdataStream stream = StandIn.Open(server, config, new EnduserCredentials("1234", "user", "password"));
+                Assert.Equal(STATE.OPEN, stream.State);
+                stream.Close();
+
+                StreamException e = Assert.Throws<StreamException>(() => StandIn.Open(server, config, new EnduserCredentials("1234", "user", "wrong")));
+                Assert.Contains("401", e.Message);
+            }
+        }
+    }
+}
