@@ -30,6 +30,7 @@ namespace StreamerServer
         public int SymbolLimit = 100;
         public int MaxConnections = 10;
         public int DataIntervalMs = 1000;
+        public int ResponseDelayMs = 0;
         public int AuthPort = 0;
         public string AuthUser = "user";
         public string AuthPassword = "password";
@@ -142,7 +143,11 @@ namespace StreamerServer
                     await ctx.Request.Body.CopyToAsync(ms);
                     body = ms.ToArray();
                 }
-                await OnRequest(conn, Encoding.UTF8.GetString(body));
+                Task answer = OnRequest(conn, Encoding.UTF8.GetString(body));
+                if (options.ResponseDelayMs == 0)
+                {
+                    await answer;
+                }
             }
             else if (transport == "close")
             {
@@ -287,6 +292,7 @@ namespace StreamerServer
                 start = end + 1;
             }
             int id = int.Parse(header[3]);
+            await Task.Delay(options.ResponseDelayMs);
             using (JsonDocument doc = JsonDocument.Parse(smessage.Substring(start)))
             {
                 JsonElement json = doc.RootElement;
@@ -362,6 +368,7 @@ namespace StreamerServer
                 await conn.SendJson("{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"entitlements\":[" + entitlements
                     + "],\"invalidSymbols\":" + JsonSerializer.Serialize(invalid) + ",\"rejectedSymbols\":" + JsonSerializer.Serialize(rejected) + "}", id);
                 await Send(conn, Subscribed(added));
+                await conn.SendJson("{\"@T\":\"C9\",\"requestId\":" + id + ",\"timestamp\":" + Now() + "}", 0);
             }
             else
             {

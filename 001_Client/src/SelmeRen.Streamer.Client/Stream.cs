@@ -214,6 +214,7 @@ namespace SelmeRen.Streamer.Client
             set
             {
                 _responsetimeout = value;
+                InitializeRequestHandler();
             }
         }
 
@@ -633,7 +634,8 @@ namespace SelmeRen.Streamer.Client
                 }
 
                 log.Trace("Received MarketdataMessage: {0}", msg);
-                CallOnMessage(msg);
+                if (!(msg is CtrlMessage))
+                    CallOnMessage(msg);
             }
             else
             {
