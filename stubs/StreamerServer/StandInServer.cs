@@ -43,6 +43,7 @@ namespace StreamerServer
         private readonly ServerOptions options;
         private readonly Feed feed;
         private readonly ConcurrentDictionary<string, Connection> connections = new ConcurrentDictionary<string, Connection>();
+        private readonly ConcurrentDictionary<string, Connection> ended = new ConcurrentDictionary<string, Connection>();
         private WebApplication app;
         private int nextTrackingId;
 
@@ -86,7 +87,7 @@ namespace StreamerServer
         {
             foreach (Connection c in connections.Values)
             {
-                c.Done.Cancel();
+                End(c);
             }
             if (app != null)
             {
@@ -101,8 +102,26 @@ namespace StreamerServer
             foreach (Connection c in connections.Values)
             {
                 c.SendJson("{\"@T\":\"C6\",\"code\":" + code + ",\"reason\":\"" + reason + "\"}", 0).Wait();
-                c.Done.Cancel();
+                End(c);
             }
+        }
+
+        /// <summary>Breaks every client's stream mid-read: the connection is aborted.</summary>
+        public void BreakConnections()
+        {
+            foreach (Connection c in connections.Values)
+            {
+                c.Context.Abort();
+                End(c);
+            }
+        }
+
+        private void End(Connection conn)
+        {
+            Connection ignored;
+            connections.TryRemove(conn.Tid, out ignored);
+            ended[conn.Tid] = conn;
+            conn.Done.Cancel();
         }
 
         private static X509Certificate2 MakeCertificate()
@@ -153,7 +172,7 @@ namespace StreamerServer
             {
                 if (tid != null && connections.TryGetValue(tid, out conn))
                 {
-                    conn.Done.Cancel();
+                    End(conn);
                 }
             }
             else
@@ -189,7 +208,7 @@ namespace StreamerServer
 
         private async Task Open(HttpContext ctx)
         {
-            Connection conn = new Connection(ctx.Response, "t" + Interlocked.Increment(ref nextTrackingId));
+            Connection conn = new Connection(ctx, "t" + Interlocked.Increment(ref nextTrackingId));
             conn.Token = AuthToken(ctx.Request);
             ctx.Response.Headers["X-Atmosphere-tracking-id"] = conn.Tid;
             ctx.Response.ContentType = "text/plain";
@@ -203,7 +222,28 @@ namespace StreamerServer
             }
 
             connections[conn.Tid] = conn;
-            await conn.SendJson("{\"@T\":\"C5\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + "}", 0);
+            string previous = ctx.Request.Headers["X-Stream-Previous-Connection-Id"];
+            Connection old;
+            if (previous != null && ended.TryRemove(previous, out old))
+            {
+                // A reopen: the old connection's subscriptions move to the new tracking id.
+                foreach (string key in old.Subscriptions.Keys)
+                {
+                    conn.Subscriptions[key] = true;
+                }
+                foreach (string exchange in old.Exchanges.Keys)
+                {
+                    conn.Exchanges[exchange] = true;
+                }
+                conn.AlertsOn = old.AlertsOn;
+                await conn.SendJson("{\"@T\":\"C29\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + ",\"entitlements\":["
+                    + string.Join(",", conn.Subscriptions.Keys.Select(k => Entitlement(k.Split('|')[0], k.Split('|')[1])))
+                    + "],\"exchangeEntitlements\":" + JsonSerializer.Serialize(conn.Exchanges.Keys) + "}", 0);
+            }
+            else
+            {
+                await conn.SendJson("{\"@T\":\"C5\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + "}", 0);
+            }
             CancellationToken done = CancellationTokenSource.CreateLinkedTokenSource(conn.Done.Token, ctx.RequestAborted).Token;
             try
             {
@@ -214,7 +254,7 @@ namespace StreamerServer
             }
             finally
             {
-                connections.TryRemove(conn.Tid, out conn);
+                End(conn);
             }
         }
 
@@ -358,8 +398,7 @@ namespace StreamerServer
                         bool ignored;
                         conn.Subscriptions.TryRemove(key, out ignored);
                     }
-                    entitlements.Append(entitlements.Length == 0 ? "" : ",")
-                        .Append("{\"symbol\":\"").Append(symbol).Append("\",\"marketdatatype\":\"").Append(type).Append("\",\"entitlement\":\"RT\"}");
+                    entitlements.Append(entitlements.Length == 0 ? "" : ",").Append(Entitlement(symbol, type));
                 }
             }
 
@@ -374,6 +413,11 @@ namespace StreamerServer
             {
                 await conn.SendJson("{\"@T\":\"C4\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"unsubscribed\":[" + entitlements + "]}", id);
             }
+        }
+
+        private static string Entitlement(string symbol, string type)
+        {
+            return "{\"symbol\":\"" + symbol + "\",\"marketdatatype\":\"" + type + "\",\"entitlement\":\"RT\"}";
         }
 
         private async Task Exchange(Connection conn, int id, bool subscribe, string exchange)
@@ -408,6 +452,7 @@ namespace StreamerServer
         private class Connection
         {
             private readonly HttpResponse response;
+            public readonly HttpContext Context;
             private readonly SemaphoreSlim writing = new SemaphoreSlim(1);
             private long sequence;
 
@@ -418,9 +463,10 @@ namespace StreamerServer
             public volatile bool AlertsOn;
             public volatile string Token;
 
-            public Connection(HttpResponse response, string tid)
+            public Connection(HttpContext context, string tid)
             {
-                this.response = response;
+                Context = context;
+                response = context.Response;
                 Tid = tid;
             }
 

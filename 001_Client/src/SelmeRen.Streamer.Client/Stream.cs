@@ -413,11 +413,11 @@ namespace SelmeRen.Streamer.Client
             Dictionary<string, string> headers = new Dictionary<string, string>();
             initializeHeaders(headers);
 
-            connectreceived.Reset();
+            reconnectreceived.Reset();
 
             transport.Open(uri, headers);
 
-            if (!connectreceived.WaitOne(ReconnectTimeout))
+            if (!reconnectreceived.WaitOne(ReconnectTimeout))
             {
                 log.Debug("Reconnect timeout reached.");
 
@@ -435,7 +435,7 @@ namespace SelmeRen.Streamer.Client
             }
 
             trackingid = transport.getAtmosphereTrackingId();
-            return Interlocked.Exchange(ref connectresponse, null);
+            return Interlocked.Exchange(ref reconnectResponse, null);
         }
 
         private void initializeHeaders(Dictionary<string, string> headers)

@@ -272,6 +272,7 @@ namespace SelmeRen.Streamer.Client
             maxEntitlementsPerSubscription = response.MaxEntitlementsPerSubscription;
 
             // Activate message processing
+            messageProcessor.Stop();
             messageProcessor.Start();
 
             if (onReconnect != null)
