@@ -156,6 +156,8 @@ namespace SelmeRen.Streamer.Client.Transport
 
         private volatile HttpWebResponse downstream;
 
+        private volatile Thread reader;
+
         // Methods
 
         public bool IsBinary()
@@ -210,7 +212,7 @@ namespace SelmeRen.Streamer.Client.Transport
 
             this.atmosphereTrackingId = response.GetResponseHeader(AtmosphereProtocol.HTTP_HEADER.X_ATMOSPHERE_TRACKING_ID);
             this.downstream = response;
-            var reader = new Thread(Read);
+            reader = new Thread(Read);
             reader.Start(response.GetResponseStream());
         }
 
@@ -413,6 +415,10 @@ namespace SelmeRen.Streamer.Client.Transport
                 if (downstream != null)
                 {
                     downstream.Close();
+                }
+                if (reader != Thread.CurrentThread)
+                {
+                    reader.Join(CloseTimeout); // the stream is done with before it is opened again
                 }
             }
         }
