@@ -7,16 +7,17 @@ using SelmeRen.Streamer.Message.Control;
 
 namespace StreamerExample
 {
-    // Streams quotes and price data: StreamerExample <stream url> <sid> <symbol>...
+    // Streams quotes and price data: StreamerExample <stream url> <sid> [application/qitch] <symbol>...
     public static class Program
     {
         public static void Main(string[] args)
         {
             string url = args[0];
             string sid = args[1];
-            string[] symbols = args.Skip(2).ToArray();
+            bool binary = args[2].Contains("/");
+            string[] symbols = args.Skip(binary ? 3 : 2).ToArray();
 
-            MarketdataStream stream = StreamerAPI.Create(new StreamConfig());
+            MarketdataStream stream = StreamerAPI.Create(binary ? new StreamConfig().Format(args[2]) : new StreamConfig());
             stream.OnMessage = message => Console.WriteLine(message);
             stream.OnError = error => Console.WriteLine("Error: " + error.Message);
             stream.Open(url, new SidCredentials(sid));

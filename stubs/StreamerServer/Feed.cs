@@ -37,6 +37,17 @@ namespace StreamerServer
             { "PriceData", new Layout(37, 168, "Last:P30 PreviousClose:P35 Open:P40 High:P45 Low:P50 AccumulatedVolume:J55/163 LastTradeTime:L63 Tick:C71 LastTradeSize:I72/167 VwapTradeValue:P76 Close:P81 TradeCount:L86 PreMarketLast:P94 PreMarketTradeTime:L99 PreMarketVolume:J107/164 PostMarketLast:P115 PostMarketLastTradeTime:L120 PostMarketVolume:J128/165 AccumulatedPrice:P136 HaltIndicator:C141 HaltStatus:B142 RegSHOStatus:C143 VwapVolume:J144/166 AccumulatedTradeValue:P152 Flags:B157 LastTradeExcode:S158/5") },
         };
 
+        // Qitch layouts: T timestamp, K locate code, D Dec8, I int, L long, C char, B byte, S string (offset/width).
+        private static readonly Dictionary<string, Layout> QITCH = new Dictionary<string, Layout>
+        {
+            { "SymbolInfo", new Layout(10, 48, "Symbol:S0/26 LocateCode:K26 Excode:S30/5 InstrumentType:B35 CurrencyId:S36/3 HaltStatus:B39 HaltIndicator:B40 RegSHOStatus:C41 Pqe:B42 CaveatEmptor:B43 BoardLotsize:I44") },
+            { "Quote", new Layout(1, 69, "Timestamp:T0 LocateCode:K8 AskCondition:C12 AskExcode:S13/5 AskPrice:D18 BidCondition:C30 BidExcode:S31/5 BidPrice:D36 Indicator:C48 SharesPerSizeUnit:I49 AskSize:D53 BidSize:D61") },
+            { "PriceData", new Layout(2, 226, "Timestamp:T0 LocateCode:K8 Last:D12 PreviousClose:D20 Open:D28 High:D36 Low:D44 LastTradeTime:T60 Tick:C68 Close:D73 TradeCount:L81 AccumulatedTradeValue:D89 Flags:B97 Vwap:D98 Twap:D106 PreMarketTradeTime:T114 PreMarketLast:D122 PreMarketChange:D138 PostMarketLastTradeTime:T146 PostMarketLast:D154 PostMarketChange:D170 LastTradeExcode:S178/5 AccumulatedVolume:D183 PreMarketVolume:D191 PostMarketVolume:D199 LastTradeSize:D207 CurrencyId:S215/3 VwapVolume:D218") },
+            { "BookOrder", new Layout(4, 98, "Timestamp:T0 LocateCode:K8 MarketMakerId:S12/4 OrderId:L16 OrderSide:C24 Price:D25 Size:I33 LastUpdate:T37 Flags:I45 OrderChangeType:C49 OrderReference:S50/43 Excode:S93/5") },
+            { "Trade", new Layout(3, 88, "Timestamp:T0 LocateCode:K8 Price:D12 Indicator:C24 Tick:C25 SequenceNumber:I34 Flags:I38 BuyerId:S42/4 SellerId:S46/4 RangeIndicator:C50 MatchId:L51 Vwap:D59 Excode:S67/5 Size:D72 AccumulatedVolume:D80") },
+            { "Alert", new Layout(17, 51, "Symbol:S0/26 Timestamp:T26 InstrumentType:B34 AlertId:L35 TriggerValue:D43") },
+        };
+
         public readonly List<FeedRecord> Records = new List<FeedRecord>();
         public readonly Dictionary<string, FeedRecord> Symbols = new Dictionary<string, FeedRecord>();
 
@@ -117,6 +128,43 @@ namespace StreamerServer
                 }
             }
             return b;
+        }
+
+        /// <summary>The symbol's locate code in binary mode: its place among the feed's symbols.</summary>
+        public int LocateCode(string symbol)
+        {
+            return Symbols.Keys.ToList().IndexOf(symbol) + 1;
+        }
+
+        /// <summary>The record as one Qitch message: its type id and payload (big-endian).</summary>
+        public KeyValuePair<byte, byte[]> Qitch(FeedRecord r)
+        {
+            Layout layout = QITCH[r.Kind];
+            FeedRecord info = Symbols[r.Symbol];
+            byte[] b = new byte[layout.Length];
+            foreach (Field f in layout.Fields)
+            {
+                string v = f.Name == "Symbol" ? r.Symbol : f.Name == "LocateCode" ? LocateCode(r.Symbol).ToString() : r.Get(f.Name) ?? info.Get(f.Name);
+                switch (f.Type)
+                {
+                    case 'T': PutBig(b, f.Offset, v == null ? long.MinValue : Num(v), 8); break;
+                    case 'K': case 'I': PutBig(b, f.Offset, v == null ? 0 : Num(v), 4); break;
+                    case 'L': PutBig(b, f.Offset, v == null ? -1 : Num(v), 8); break;
+                    case 'D': PutBig(b, f.Offset, v == null ? 0 : (long)Math.Round(Dec(v) * 100000000), 8); break;
+                    case 'C': b[f.Offset] = v == null ? (byte)0 : (byte)v[0]; break;
+                    case 'B': b[f.Offset] = v == null ? (byte)0 : (byte)(sbyte)Num(v); break;
+                    case 'S': Encoding.ASCII.GetBytes((v ?? "").PadRight(f.Extra)).AsSpan(0, f.Extra).CopyTo(b.AsSpan(f.Offset)); break;
+                }
+            }
+            return new KeyValuePair<byte, byte[]>(layout.TypeId, b);
+        }
+
+        public static void PutBig(byte[] b, int offset, long v, int width)
+        {
+            for (int i = 0; i < width; i++)
+            {
+                b[offset + i] = (byte)(v >> (8 * (width - 1 - i)));
+            }
         }
 
         public static long Num(string v)

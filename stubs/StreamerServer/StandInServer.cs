@@ -101,7 +101,7 @@ namespace StreamerServer
         {
             foreach (Connection c in connections.Values)
             {
-                c.SendJson("{\"@T\":\"C6\",\"code\":" + code + ",\"reason\":\"" + reason + "\"}", 0).Wait();
+                Reply(c, 0, "{\"@T\":\"C6\",\"code\":" + code + ",\"reason\":\"" + reason + "\"}", 106, new Q().Int(code).Str(reason, 40)).Wait();
                 End(c);
             }
         }
@@ -162,7 +162,7 @@ namespace StreamerServer
                     await ctx.Request.Body.CopyToAsync(ms);
                     body = ms.ToArray();
                 }
-                Task answer = OnRequest(conn, Encoding.UTF8.GetString(body));
+                Task answer = OnRequest(conn, body);
                 if (options.ResponseDelayMs == 0)
                 {
                     await answer;
@@ -212,12 +212,21 @@ namespace StreamerServer
             conn.Token = AuthToken(ctx.Request);
             ctx.Response.Headers["X-Atmosphere-tracking-id"] = conn.Tid;
             ctx.Response.ContentType = "text/plain";
+            conn.Binary = ctx.Request.Headers["X-Stream-Format"] == "application/qitch";
             await ctx.Response.StartAsync();
-            await conn.SendFrame(conn.Tid + "|");
+            if (conn.Binary)
+            {
+                await conn.Write(Encoding.ASCII.GetBytes(conn.Tid + "|"));
+                await Task.Delay(100); // the tracking id is read alone
+            }
+            else
+            {
+                await conn.SendFrame(conn.Tid + "|");
+            }
 
             if (conn.Token == null)
             {
-                await conn.SendJson("{\"@T\":\"C5\",\"code\":401,\"reason\":\"Unauthorized\"" + ConnectMembers() + "}", 0);
+                await ConnectResponse(conn, 401, "Unauthorized");
                 return;
             }
 
@@ -242,13 +251,13 @@ namespace StreamerServer
             }
             else
             {
-                await conn.SendJson("{\"@T\":\"C5\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + "}", 0);
+                await ConnectResponse(conn, 200, "OK");
             }
             CancellationToken done = CancellationTokenSource.CreateLinkedTokenSource(conn.Done.Token, ctx.RequestAborted).Token;
             try
             {
                 await Task.WhenAll(
-                    Every(HEARTBEAT_MS, done, () => conn.SendJson("{\"@T\":\"C1\",\"timestamp\":" + Now() + "}", 0)),
+                    Every(HEARTBEAT_MS, done, () => Reply(conn, 0, "{\"@T\":\"C1\",\"timestamp\":" + Now() + "}", 101, new Q().Long(Now()))),
                     Every(options.DataIntervalMs, done, () => Send(conn, Subscribed(conn.Subscriptions.Keys.ToList())
                         .Concat(conn.Exchanges.Keys.SelectMany(ExchangeTrades)).Concat(conn.AlertsOn ? Alerts(conn) : new FeedRecord[0]))));
             }
@@ -256,6 +265,18 @@ namespace StreamerServer
             {
                 End(conn);
             }
+        }
+
+        private Task ConnectResponse(Connection conn, int code, string reason)
+        {
+            return Reply(conn, 0, "{\"@T\":\"C5\",\"code\":" + code + ",\"reason\":\"" + reason + "\"" + ConnectMembers() + "}", 105,
+                new Q().Int(code).Str(reason, 40).Int(0).Str("1", 8).Int(options.FlowControlCheckInterval).Str("s", 1).Int(0).Byte(0).Int(options.MaxEntitlementsPerSubscription));
+        }
+
+        /// <summary>Sends a control message: as JSON in text mode, as one Qitch message in binary mode.</summary>
+        private static Task Reply(Connection conn, int id, string json, byte qitchType, Q qitch)
+        {
+            return conn.Binary ? conn.SendBlocks(new List<KeyValuePair<byte, byte[]>> { new KeyValuePair<byte, byte[]>(qitchType, qitch.Bytes()) }) : conn.SendJson(json, id);
         }
 
         private string ConnectMembers()
@@ -288,9 +309,27 @@ namespace StreamerServer
 
         private async Task Send(Connection conn, IEnumerable<FeedRecord> records)
         {
+            if (!conn.Binary)
+            {
+                foreach (FeedRecord r in records.ToList())
+                {
+                    await conn.SendMarketdata(feed.Melletia(r));
+                }
+                return;
+            }
+            // Binary: a SymbolInfo with the locate code before a symbol's first record, several messages a block.
+            List<KeyValuePair<byte, byte[]>> messages = new List<KeyValuePair<byte, byte[]>>();
             foreach (FeedRecord r in records.ToList())
             {
-                await conn.SendMarketdata(feed.Melletia(r));
+                if (conn.SymbolInfoSent.TryAdd(r.Symbol, true))
+                {
+                    messages.Add(feed.Qitch(feed.Symbols[r.Symbol]));
+                }
+                messages.Add(feed.Qitch(r));
+            }
+            for (int i = 0; i < messages.Count; i += 4)
+            {
+                await conn.SendBlocks(messages.Skip(i).Take(4).ToList());
             }
         }
 
@@ -320,8 +359,14 @@ namespace StreamerServer
             }
         }
 
-        private async Task OnRequest(Connection conn, string smessage)
+        private async Task OnRequest(Connection conn, byte[] body)
         {
+            if (conn.Binary)
+            {
+                await OnBinaryRequest(conn, body);
+                return;
+            }
+            string smessage = Encoding.UTF8.GetString(body);
             // type|sequence|timestamp|id|encoding|mimetype|payload
             int start = 0;
             string[] header = new string[6];
@@ -350,9 +395,7 @@ namespace StreamerServer
                         await Exchange(conn, id, json.GetProperty("action").GetString() == "SUBSCRIBE", json.GetProperty("exchange").GetString());
                         break;
                     case "C19":
-                        string operation = json.GetProperty("operation").GetString();
-                        conn.AlertsOn = operation != "unsubscribe";
-                        await conn.SendJson("{\"@T\":\"C20\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"operation\":\"" + operation + "\"}", id);
+                        await Alerts(conn, id, json.GetProperty("operation").GetString());
                         break;
                     case "C41":
                         JsonElement authParams = json.GetProperty("authParams");
@@ -367,12 +410,73 @@ namespace StreamerServer
             }
         }
 
+        // Qitch request: block header (8), message header (3: length, type), payload.
+        private async Task OnBinaryRequest(Connection conn, byte[] body)
+        {
+            int p = 11;
+            int id = (int)Big(body, p, 4);
+            await Task.Delay(options.ResponseDelayMs);
+            switch (body[10])
+            {
+                case 102:
+                    int symbols = (int)Big(body, p + 30, 4);
+                    int types = body[p + 34];
+                    await Subscribe(conn, id, body[p + 4] == 'S',
+                        Enumerable.Range(0, symbols).Select(i => Ascii(body, p + 35 + i * 26, 26)).ToList(),
+                        Enumerable.Range(0, types).Select(i => TYPES[body[p + 35 + symbols * 26 + i]]).ToList());
+                    break;
+                case 108:
+                    await Stats(conn, id);
+                    break;
+                case 114:
+                    await Exchange(conn, id, body[p + 4] == 'S', Ascii(body, p + 29, 5));
+                    break;
+                case 117:
+                    await Alerts(conn, id, Ascii(body, p + 4, 11));
+                    break;
+            }
+        }
+
+        private static readonly string[] TYPES = { null, "Quote_L1", "PriceData", "ORDERBOOK" };
+
+        private static long Big(byte[] b, int offset, int width)
+        {
+            long v = 0;
+            for (int i = 0; i < width; i++)
+            {
+                v = (v << 8) | b[offset + i];
+            }
+            return v;
+        }
+
+        private static string Ascii(byte[] b, int offset, int width)
+        {
+            return Encoding.ASCII.GetString(b, offset, width).TrimEnd(' ', '\0');
+        }
+
+        private static Q Entitlements(Q q, IEnumerable<string> keys)
+        {
+            foreach (string key in keys)
+            {
+                q.Str(key.Split('|')[0], 26).Byte(Array.IndexOf(TYPES, key.Split('|')[1])).Byte(1);
+            }
+            return q;
+        }
+
+        private async Task Alerts(Connection conn, int id, string operation)
+        {
+            conn.AlertsOn = operation != "unsubscribe";
+            await Reply(conn, id, "{\"@T\":\"C20\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"operation\":\"" + operation + "\"}",
+                118, new Q().Int(200).Str("OK", 40).Int(id).Str(operation, 12));
+        }
+
         private async Task Subscribe(Connection conn, int id, bool subscribe, List<string> symbols, List<string> types)
         {
             List<string> invalid = new List<string>();
             List<string> rejected = new List<string>();
             List<string> added = new List<string>();
             StringBuilder entitlements = new StringBuilder();
+            List<string> keys = new List<string>();
             foreach (string symbol in symbols)
             {
                 if (!feed.Symbols.ContainsKey(symbol))
@@ -399,19 +503,23 @@ namespace StreamerServer
                         conn.Subscriptions.TryRemove(key, out ignored);
                     }
                     entitlements.Append(entitlements.Length == 0 ? "" : ",").Append(Entitlement(symbol, type));
+                    keys.Add(key);
                 }
             }
 
             if (subscribe)
             {
-                await conn.SendJson("{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"entitlements\":[" + entitlements
-                    + "],\"invalidSymbols\":" + JsonSerializer.Serialize(invalid) + ",\"rejectedSymbols\":" + JsonSerializer.Serialize(rejected) + "}", id);
+                Q q = Entitlements(new Q().Int(200).Str("OK", 40).Int(id).Int(keys.Count).Int(rejected.Count).Int(invalid.Count), keys);
+                rejected.Concat(invalid).ToList().ForEach(symbol => q.Str(symbol, 26));
+                await Reply(conn, id, "{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"entitlements\":[" + entitlements
+                    + "],\"invalidSymbols\":" + JsonSerializer.Serialize(invalid) + ",\"rejectedSymbols\":" + JsonSerializer.Serialize(rejected) + "}", 103, q);
                 await Send(conn, Subscribed(added));
-                await conn.SendJson("{\"@T\":\"C9\",\"requestId\":" + id + ",\"timestamp\":" + Now() + "}", 0);
+                await Reply(conn, 0, "{\"@T\":\"C9\",\"requestId\":" + id + ",\"timestamp\":" + Now() + "}", 110, new Q().Long(Now()).Int(id));
             }
             else
             {
-                await conn.SendJson("{\"@T\":\"C4\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"unsubscribed\":[" + entitlements + "]}", id);
+                await Reply(conn, id, "{\"@T\":\"C4\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + ",\"unsubscribed\":[" + entitlements + "]}",
+                    104, Entitlements(new Q().Int(200).Str("OK", 40).Int(id).Int(keys.Count), keys));
             }
         }
 
@@ -431,7 +539,8 @@ namespace StreamerServer
             {
                 conn.Exchanges.TryRemove(exchange, out ignored);
             }
-            await conn.SendJson("{\"@T\":\"" + (subscribe ? "C15" : "C16") + "\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + "}", id);
+            await Reply(conn, id, "{\"@T\":\"" + (subscribe ? "C15" : "C16") + "\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id + "}",
+                (byte)(subscribe ? 115 : 116), new Q().Int(200).Str("OK", 40).Int(id));
             if (subscribe)
             {
                 await Send(conn, ExchangeTrades(exchange));
@@ -442,11 +551,33 @@ namespace StreamerServer
         {
             int l1 = conn.L1Symbols().Count;
             int l2 = conn.Subscriptions.Keys.Where(k => k.EndsWith("|ORDERBOOK")).Count();
-            await conn.SendJson("{\"@T\":\"C13\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id
+            int available = options.MaxConnections - connections.Count;
+            await Reply(conn, id, "{\"@T\":\"C13\",\"code\":200,\"reason\":\"OK\",\"requestId\":" + id
                 + ",\"numberOfSubscribedSymbolsL1\":" + l1 + ",\"numberOfAvailableSymbolsL1\":" + (options.SymbolLimit - l1)
                 + ",\"numberOfSubscribedSymbolsL2\":" + l2 + ",\"numberOfAvailableSymbolsL2\":" + (options.SymbolLimit - l2)
                 + ",\"numberOfOpenedConnections\":" + connections.Count + ",\"numberOfAvailableConnections\":" + (options.MaxConnections - connections.Count)
-                + ",\"numberOfSubscribedExchanges\":" + conn.Exchanges.Count + "}", id);
+                + ",\"numberOfSubscribedExchanges\":" + conn.Exchanges.Count + "}",
+                109, new Q().Int(200).Str("OK", 40).Int(id).Int(l1).Int(options.SymbolLimit - l1).Int(l2).Int(options.SymbolLimit - l2).Int(connections.Count).Int(available));
+        }
+
+        /// <summary>Builds a Qitch payload field by field (big-endian, strings space-padded).</summary>
+        private class Q
+        {
+            private readonly List<byte> bytes = new List<byte>();
+
+            public Q Int(long v) { return Put(v, 4); }
+            public Q Long(long v) { return Put(v, 8); }
+            public Q Byte(int v) { return Put(v, 1); }
+            public Q Str(string v, int width) { bytes.AddRange(Encoding.ASCII.GetBytes(v.PadRight(width).Substring(0, width))); return this; }
+            public byte[] Bytes() { return bytes.ToArray(); }
+
+            private Q Put(long v, int width)
+            {
+                byte[] b = new byte[width];
+                Feed.PutBig(b, 0, v, width);
+                bytes.AddRange(b);
+                return this;
+            }
         }
 
         private class Connection
@@ -461,6 +592,9 @@ namespace StreamerServer
             public readonly ConcurrentDictionary<string, bool> Subscriptions = new ConcurrentDictionary<string, bool>();
             public readonly ConcurrentDictionary<string, bool> Exchanges = new ConcurrentDictionary<string, bool>();
             public volatile bool AlertsOn;
+            public bool Binary;
+            public readonly ConcurrentDictionary<string, bool> SymbolInfoSent = new ConcurrentDictionary<string, bool>();
+            private long blocks;
             public volatile string Token;
 
             public Connection(HttpContext context, string tid)
@@ -490,14 +624,43 @@ namespace StreamerServer
                 return SendFrame("D|" + Interlocked.Increment(ref sequence) + "|" + Now() + "|" + id + "|" + encoding + "|" + mimetype + "|" + payload);
             }
 
-            public async Task SendFrame(string content)
+            public Task SendFrame(string content)
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(content.Length + "|" + content);
+                return Write(Encoding.UTF8.GetBytes(content.Length + "|" + content));
+            }
+
+            /// <summary>One Qitch block of the messages; every other block goes out in two writes, as a network may split it.</summary>
+            public Task SendBlocks(List<KeyValuePair<byte, byte[]>> messages)
+            {
+                long number = Interlocked.Increment(ref blocks);
+                byte[] block = new byte[8 + messages.Sum(m => 3 + m.Value.Length)];
+                Feed.PutBig(block, 0, block.Length - 8, 2);
+                block[2] = (byte)messages.Count;
+                Feed.PutBig(block, 4, number, 4);
+                int p = 8;
+                foreach (KeyValuePair<byte, byte[]> m in messages)
+                {
+                    Feed.PutBig(block, p, m.Value.Length, 2);
+                    block[p + 2] = m.Key;
+                    m.Value.CopyTo(block, p + 3);
+                    p += 3 + m.Value.Length;
+                }
+                return Write(block, number % 2 == 0 ? block.Length / 2 : block.Length);
+            }
+
+            public async Task Write(byte[] bytes, int split = -1)
+            {
                 await writing.WaitAsync();
                 try
                 {
-                    await response.Body.WriteAsync(bytes, 0, bytes.Length);
+                    int first = split < 0 ? bytes.Length : split;
+                    await response.Body.WriteAsync(bytes, 0, first);
                     await response.Body.FlushAsync();
+                    if (first < bytes.Length)
+                    {
+                        await response.Body.WriteAsync(bytes, first, bytes.Length - first);
+                        await response.Body.FlushAsync();
+                    }
                 }
                 finally
                 {

@@ -93,7 +93,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(189.48, order.Price);
                 Assert.Equal(500, order.Size);
                 Assert.Equal(OrderSide.BUYSIDE, order.OrderSide);
-                Assert.Equal("ord-1", order.OrderId);
+                Assert.Equal("1001", order.OrderId);
                 Assert.Equal("NSDQ", order.MarketMakerId);
                 Assert.Equal(3, stream.GetSessionStats().NumberOfSubscribedSymbolsL2);
                 stream.Close();

@@ -7,7 +7,7 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
     /// 0..7 - Timestamp Timestamp
     /// 8..11 - Int RequestId
     /// </summary>
-    internal class MissedDataSentDecoder
+    internal class MissedDataSentDecoder : IDataDecoder
     {
         public MissedDataSentDecoder()
         {

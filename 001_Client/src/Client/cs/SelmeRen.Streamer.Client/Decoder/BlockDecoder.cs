@@ -135,7 +135,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 				else 
 				{
 					Array.Copy( bytes, offset, buffer, bufferPosition, length );
-					messagelength = length;
+					messagelength = remainder + length;
 					bufferPosition = remainder + length;
 				}
 				doflip = true;

@@ -28,6 +28,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 				.Add(new StatsResponseDecoder())
 				.Add(new SlowConnectionDecoder())
 				.Add(new InitialDataSentDecoder())
+				.Add(new MissedDataSentDecoder())
 				.Add(new ResubscribeMessageDecoder())
 				.Add(new ExchangeSubscribeResponseDecoder())
 				.Add(new ExchangeUnsubscribeResponseDecoder())
@@ -81,8 +82,9 @@ namespace SelmeRen.Streamer.Client.Qitch
 					{
 						if(result[i].Messagecount > 1) 
 						{
-							wrappedMessageList.Add(MessageBlockImpl(result.GetRange(i + 1, i + result[i].Messagecount)));
-							i += result[i].Messagecount + 1;
+							int count = System.Math.Min(result[i].Messagecount, result.Count - i);
+							wrappedMessageList.Add(MessageBlockImpl(result.GetRange(i, count)));
+							i += count - 1;
 						}
 						else 
 						{
@@ -95,7 +97,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 					List<DecodedStreamMessage> wm = new List<DecodedStreamMessage>();
 					while(result != null) 
 					{
-						wm.Add(result.First<DecodedStreamMessage>());
+						wm.AddRange(result);
 						result = decoder.Decode();
 					}
 					wrappedMessageList.Add(MessageBlockImpl(wm));

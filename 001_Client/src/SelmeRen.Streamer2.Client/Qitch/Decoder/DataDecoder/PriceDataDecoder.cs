@@ -74,10 +74,10 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
         }
         private static float? PreMarketPercentChange(PriceData d)
         {
-            if (d.PreMarketChange != null && d.Close != null && d.Close != 0)
-                return (float?)(((d.PreMarketChange - d.Close) / d.Close) * 100);
-            else if (d.PreMarketChange != null && d.PreviousClose != null && d.PreviousClose != 0)
-                return (float?)(((d.PreMarketChange - d.PreviousClose) / d.PreviousClose) * 100);
+            if (d.PreMarketLast != null && d.Close != null && d.Close != 0)
+                return (float?)(((d.PreMarketLast - d.Close) / d.Close) * 100);
+            else if (d.PreMarketLast != null && d.PreviousClose != null && d.PreviousClose != 0)
+                return (float?)(((d.PreMarketLast - d.PreviousClose) / d.PreviousClose) * 100);
             return null;
         }
 
