@@ -46,10 +46,7 @@ namespace SelmeRen.Tests
 
                 UnsubscribeResponse unsubscribed = stream.Unsubscribe(new[] { "AAPL", "MSFT" }, L1);
                 Assert.Equal(4, unsubscribed.Unsubscribed.Count);
-                Thread.Sleep(200);
-                int count = received.Count;
-                Thread.Sleep(1000);
-                Assert.Equal(count, received.Count);
+                Assert.True(StandIn.Stopped(() => received.Count));
                 Assert.Equal(0, stream.GetSessionStats().NumberOfSubscribedSymbolsL1);
 
                 stream.Close();

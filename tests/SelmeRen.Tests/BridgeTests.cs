@@ -95,10 +95,7 @@ namespace SelmeRen.Tests
 
                 bridge.Unsubscribe("AAPL");
                 Assert.Equal(200, bridge.ProcessSubscriptions());
-                Thread.Sleep(200);
-                int count = quotes.Count;
-                Thread.Sleep(1000);
-                Assert.Equal(count, quotes.Count);
+                Assert.True(StandIn.Stopped(() => quotes.Count));
                 bridge.Logout();
             }
         }

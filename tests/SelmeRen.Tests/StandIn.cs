@@ -45,6 +45,15 @@ namespace SelmeRen.Tests
             return stream;
         }
 
+        /// <summary>True when the count no longer grows, once what was in flight has arrived.</summary>
+        public static bool Stopped(Func<int> count)
+        {
+            Thread.Sleep(200);
+            int before = count();
+            Thread.Sleep(1000);
+            return count() == before;
+        }
+
         public static bool Until(Func<bool> condition, int timeoutMs = 10000)
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);

@@ -14,14 +14,6 @@ namespace SelmeRen.Tests
     {
         private readonly ConcurrentQueue<MarketdataMessage> received = new ConcurrentQueue<MarketdataMessage>();
 
-        private void AssertStops<T>() where T : MarketdataMessage
-        {
-            Thread.Sleep(200);
-            int count = received.OfType<T>().Count();
-            Thread.Sleep(1000);
-            Assert.Equal(count, received.OfType<T>().Count());
-        }
-
         [Fact]
         public void SubscribedExchangeSendsItsTradesUntilUnsubscribed()
         {
@@ -43,7 +35,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(9001, trade.MatchId);
 
                 Assert.Equal(200, stream.UnsubscribeExchange("NSD", options).Code);
-                AssertStops<Trade>();
+                Assert.True(StandIn.Stopped(() => received.OfType<Trade>().Count()));
 
                 Assert.Equal(200, stream.SubscribeExchangeAsync("NYE", options).Result.Code);
                 Assert.True(StandIn.Until(() => received.OfType<Trade>().Any(t => t.Symbol == "IBM")));
@@ -71,7 +63,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(1700000003000, alert.Timestamp);
 
                 Assert.Equal("unsubscribe", stream.SubUnsubAlertAsync("unsubscribe", options).Result.Operation);
-                AssertStops<Alert>();
+                Assert.True(StandIn.Stopped(() => received.OfType<Alert>().Count()));
                 stream.Close();
             }
         }

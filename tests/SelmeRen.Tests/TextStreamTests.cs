@@ -96,10 +96,7 @@ namespace SelmeRen.Tests
                 UnsubscribeResponse response = stream.Unsubscribe(new[] { "AAPL" }, L1);
 
                 Assert.Equal(new[] { "AAPL Quote_L1", "AAPL PriceData" }, response.Unsubscribed.Select(e => e.Symbol + " " + e.Marketdatatype));
-                Thread.Sleep(200);
-                int count = received.Count;
-                Thread.Sleep(1000);
-                Assert.Equal(count, received.Count);
+                Assert.True(StandIn.Stopped(() => received.Count));
                 stream.Close();
             }
         }
