@@ -35,7 +35,6 @@ namespace SelmeRen.Streamer.SMessage
 
         private char[] frame;
         private int payloadOffset;
-        private char? type;
         private long? sequenceNumber;
         private long? timestamp;
         private ushort? id;
@@ -43,7 +42,6 @@ namespace SelmeRen.Streamer.SMessage
         private char? mimetype;
         private char[] payload;
 
-        public char? Type { get { return type; } set { type = value; frame = null; } }
         public long? SequenceNumber { get { return sequenceNumber; } set { sequenceNumber = value; frame = null; } }
         public long? Timestamp { get { return timestamp; } set { timestamp = value; frame = null; } }
         public ushort? Id { get { return id; } set { id = value; frame = null; } }
@@ -61,7 +59,7 @@ namespace SelmeRen.Streamer.SMessage
         /// </summary>
         public void Set(char[] raw)
         {
-            type = null; sequenceNumber = null; timestamp = null; id = null;
+            sequenceNumber = null; timestamp = null; id = null;
             encoding = null; mimetype = null; payload = null; payloadOffset = 0;
             frame = raw;
             if (raw == null)
@@ -82,7 +80,6 @@ namespace SelmeRen.Streamer.SMessage
                 start = end + 1;
             }
 
-            type = Char(fields[0]);
             sequenceNumber = fields[1].Length == 0 ? (long?)null : long.Parse(fields[1], CultureInfo.InvariantCulture);
             timestamp = fields[2].Length == 0 ? (long?)null : long.Parse(fields[2], CultureInfo.InvariantCulture);
             id = fields[3].Length == 0 ? (ushort?)null : ushort.Parse(fields[3], CultureInfo.InvariantCulture);
@@ -102,7 +99,7 @@ namespace SelmeRen.Streamer.SMessage
             }
 
             StringBuilder str = new StringBuilder();
-            str.Append(type ?? MESSAGE_TYPE_DEFAULT).Append(SEPARATOR);
+            str.Append(MESSAGE_TYPE_DEFAULT).Append(SEPARATOR);
             str.Append(sequenceNumber).Append(SEPARATOR);
             str.Append(timestamp).Append(SEPARATOR);
             str.Append(id).Append(SEPARATOR);
