@@ -245,9 +245,16 @@ namespace StreamerServer
                     conn.Exchanges[exchange] = true;
                 }
                 conn.AlertsOn = old.AlertsOn;
-                await conn.SendJson("{\"@T\":\"C29\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + ",\"entitlements\":["
-                    + string.Join(",", conn.Subscriptions.Keys.Select(k => Entitlement(k.Split('|')[0], k.Split('|')[1])))
-                    + "],\"exchangeEntitlements\":" + JsonSerializer.Serialize(conn.Exchanges.Keys) + "}", 0);
+                if (conn.Binary)
+                {
+                    await ConnectResponse(conn, 200, "OK"); // the Qitch definitions hold no reconnect response
+                }
+                else
+                {
+                    await conn.SendJson("{\"@T\":\"C29\",\"code\":200,\"reason\":\"OK\"" + ConnectMembers() + ",\"entitlements\":["
+                        + string.Join(",", conn.Subscriptions.Keys.Select(k => Entitlement(k.Split('|')[0], k.Split('|')[1])))
+                        + "],\"exchangeEntitlements\":" + JsonSerializer.Serialize(conn.Exchanges.Keys) + "}", 0);
+                }
             }
             else
             {

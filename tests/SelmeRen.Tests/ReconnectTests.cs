@@ -16,9 +16,9 @@ namespace SelmeRen.Tests
         private readonly ConcurrentQueue<Exception> errors = new ConcurrentQueue<Exception>();
         private readonly ConcurrentQueue<string> reconnects = new ConcurrentQueue<string>();
 
-        private MarketdataStream OpenAndSubscribe(StandInServer server, bool isReconnect)
+        private MarketdataStream OpenAndSubscribe(StandInServer server, bool isReconnect, string format = StreamConfig.FORMAT_DEFAULT)
         {
-            MarketdataStream stream = StreamerAPI.Create(new StreamConfig().IsReconnect(isReconnect));
+            MarketdataStream stream = StreamerAPI.Create(new StreamConfig().Format(format).IsReconnect(isReconnect));
             stream.OnMessage = received.Enqueue;
             stream.OnError = errors.Enqueue;
             stream.OnReconnect = reconnects.Enqueue;
@@ -34,12 +34,14 @@ namespace SelmeRen.Tests
             return StandIn.Until(() => received.Count > count + 2);
         }
 
-        [Fact]
-        public void BrokenStreamReconnectsAndItsSubscriptionsFlowAgain()
+        [Theory]
+        [InlineData(StreamConfig.FORMAT_DEFAULT)]
+        [InlineData("application/qitch")]
+        public void BrokenStreamReconnectsAndItsSubscriptionsFlowAgain(string format)
         {
             using (StandInServer server = StandIn.Start())
             {
-                MarketdataStream stream = OpenAndSubscribe(server, true);
+                MarketdataStream stream = OpenAndSubscribe(server, true, format);
 
                 server.BreakConnections();
 
@@ -51,12 +53,14 @@ namespace SelmeRen.Tests
             }
         }
 
-        [Fact]
-        public void PerformReconnectReopensTheStream()
+        [Theory]
+        [InlineData(StreamConfig.FORMAT_DEFAULT)]
+        [InlineData("application/qitch")]
+        public void PerformReconnectReopensTheStream(string format)
         {
             using (StandInServer server = StandIn.Start())
             {
-                MarketdataStream stream = OpenAndSubscribe(server, true);
+                MarketdataStream stream = OpenAndSubscribe(server, true, format);
 
                 stream.performReconnect("test");
 

@@ -414,10 +414,12 @@ namespace SelmeRen.Streamer.Client
             initializeHeaders(headers);
 
             reconnectreceived.Reset();
+            connectreceived.Reset();
 
             transport.Open(uri, headers);
 
-            if (!reconnectreceived.WaitOne(ReconnectTimeout))
+            int received = WaitHandle.WaitAny(new WaitHandle[] { reconnectreceived, connectreceived }, ReconnectTimeout);
+            if (received == WaitHandle.WaitTimeout)
             {
                 log.Debug("Reconnect timeout reached.");
 
@@ -435,7 +437,7 @@ namespace SelmeRen.Streamer.Client
             }
 
             trackingid = transport.getAtmosphereTrackingId();
-            return Interlocked.Exchange(ref reconnectResponse, null);
+            return received == 0 ? Interlocked.Exchange(ref reconnectResponse, null) : Interlocked.Exchange(ref connectresponse, null);
         }
 
         private void initializeHeaders(Dictionary<string, string> headers)
