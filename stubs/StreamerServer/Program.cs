@@ -6,7 +6,7 @@ namespace StreamerServer
     public static class Program
     {
         // Options: --port N --cert-file F --feed F --flow-control-check-interval N
-        //          --max-entitlements-per-subscription N --symbol-limit N --data-interval-ms N --response-delay-ms N
+        //          --max-entitlements-per-subscription N --symbol-limit N --data-interval-ms N --response-delay-ms N --refused-reopens N
         //          --auth-port N (443 for the enduser sign-in) --auth-user U --auth-password P
         public static void Main(string[] args)
         {
@@ -24,6 +24,7 @@ namespace StreamerServer
                     case "--symbol-limit": o.SymbolLimit = int.Parse(v); break;
                     case "--data-interval-ms": o.DataIntervalMs = int.Parse(v); break;
                     case "--response-delay-ms": o.ResponseDelayMs = int.Parse(v); break;
+                    case "--refused-reopens": o.RefusedReopens = int.Parse(v); break;
                     case "--auth-port": o.AuthPort = int.Parse(v); break;
                     case "--auth-user": o.AuthUser = v; break;
                     case "--auth-password": o.AuthPassword = v; break;

@@ -31,6 +31,7 @@ namespace StreamerServer
         public int MaxConnections = 10;
         public int DataIntervalMs = 1000;
         public int ResponseDelayMs = 0;
+        public int RefusedReopens = 0;
         public int AuthPort = 0;
         public string AuthUser = "user";
         public string AuthPassword = "password";
@@ -233,7 +234,13 @@ namespace StreamerServer
             connections[conn.Tid] = conn;
             string previous = ctx.Request.Headers["X-Stream-Previous-Connection-Id"];
             Connection old;
-            if (previous != null && ended.TryRemove(previous, out old))
+            if (previous != null && Interlocked.Decrement(ref options.RefusedReopens) >= 0)
+            {
+                // A refused reopen: the stream stays open; the old connection waits for the next reopen.
+                await (conn.Binary ? ConnectResponse(conn, 503, "Unavailable")
+                    : conn.SendJson("{\"@T\":\"C29\",\"code\":503,\"reason\":\"Unavailable\"" + ConnectMembers() + "}", 0));
+            }
+            else if (previous != null && ended.TryRemove(previous, out old))
             {
                 // A reopen: the old connection's subscriptions move to the new tracking id.
                 foreach (string key in old.Subscriptions.Keys)

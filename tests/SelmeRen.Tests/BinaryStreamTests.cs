@@ -1,12 +1,16 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using SelmeRen.Streamer.Client;
 using SelmeRen.Streamer.Client.Qitch;
+using SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder;
+using SelmeRen.Streamer.Client.Util;
 using SelmeRen.Streamer.Message;
 using SelmeRen.Streamer.Message.Control;
 using SelmeRen.Streamer.Message.Marketdata;
+using SelmeRen.Streamer.SMessage;
 using StreamerServer;
 using Xunit;
 
@@ -108,6 +112,35 @@ namespace SelmeRen.Tests
             Assert.Equal(3, rest.Count);
             Assert.Equal(101.5, ((PriceData)rest[0]).Last);
             Assert.Equal(new long[] { 2, 3 }, rest.Skip(1).Cast<Heartbeat>().Select(h => h.Timestamp));
+        }
+
+        [Fact]
+        public void BlockAddedInTwoPiecesBeforeDecodingComesOutWhole()
+        {
+            BlockDecoder decoder = new BlockDecoder.Builder(4096).Add(new HeartbeatDecoder()).Build();
+            byte[] block = Wire.Block(1, Wire.Message(101, Heartbeat(7)), Wire.Message(101, Heartbeat(8)));
+            decoder.Add(block, 0, 12);
+            decoder.Add(block, 12, block.Length - 12);
+
+            Assert.Equal(new long[] { 7, 8 }, decoder.Decode().Select(m => ((Heartbeat)m.Message).Timestamp));
+        }
+
+        [Fact]
+        public void BlockSequenceWithTheHighBitSetReadsAsUnsigned()
+        {
+            IWrappedMessage message = Assert.Single(new QitchDecoder(4096).Decode(Wire.Block(0x80000001L, Wire.Message(101, Heartbeat(1)))));
+            Assert.Equal(0x80000001L, message.Sequencenumber());
+        }
+
+        [Fact]
+        public void PaddingBeforeTheTrackingIdIsRemoved()
+        {
+            List<byte[]> forwarded = new List<byte[]>();
+            ByteWhitespacePaddingRemover remover = new ByteWhitespacePaddingRemover(forwarded.Add);
+            remover.OnBytes(Encoding.ASCII.GetBytes("  \n"));
+            remover.OnBytes(Encoding.ASCII.GetBytes(" \nt1|"));
+
+            Assert.Equal("t1|", Encoding.ASCII.GetString(Assert.Single(forwarded)));
         }
 
         [Fact]

@@ -80,6 +80,9 @@ namespace SelmeRen.Tests
             Assert.Equal(new object[] { "AAPL240119C", T, 0.2, 0.3, 0.25, 0.5, 0.05, 0.1, 0.01, -0.02, 5.5, 4.0, 1.5, 5.0, 0.5 },
                 new object[] { greeks.Symbol, greeks.LastCalculation, greeks.BidImpliedVolatility, greeks.AskImpliedVolatility, greeks.ImpliedVolatility, greeks.Delta, greeks.Gamma, greeks.Vega, greeks.Rho, greeks.Theta, greeks.Mark, greeks.IntrinsicValue, greeks.ExtrinsicValue, greeks.PreviousMark, greeks.MarkChange });
             Assert.Equal(0.04, greeks.ImpliedVolatilityChange.Value, 10);
+            IVGreeks put = Text<IVGreeks>(new Wire(179, false).Byte(0, 43).Ascii(1, "AAPL240119P", 12).Double(13, 100).Byte(29, 0).Double(95, 104)
+                .Long(131, T).Double(147, 5).Double(155, 6), "IVG");
+            Assert.Equal(new double?[] { 0, 5.5 }, new[] { put.IntrinsicValue, put.ExtrinsicValue });
 
             ImbalanceStatus imbalance = Text<ImbalanceStatus>(new Wire(55, false).Byte(0, 51).Ascii(1, "AAPL", 12).Byte(13, 1).Long(14, T).Price(22, 100)
                 .Long(27, 5000).Byte(35, 'B').Price(41, 101).Price(46, 102).Int(51, 700), "IS");

@@ -53,6 +53,22 @@ namespace SelmeRen.Tests
             }
         }
 
+        [Fact]
+        public void RefusedReopenIsTriedAgain()
+        {
+            using (StandInServer server = StandIn.Start(o => o.RefusedReopens = 1))
+            {
+                MarketdataStream stream = OpenAndSubscribe(server, true);
+
+                server.BreakConnections();
+
+                Assert.True(StandIn.Until(() => reconnects.Any()));
+                Assert.Equal(STATE.OPEN, stream.State);
+                Assert.True(DataArrivesAgain());
+                stream.Close();
+            }
+        }
+
         [Theory]
         [InlineData(StreamConfig.FORMAT_DEFAULT)]
         [InlineData("application/qitch")]

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using SelmeRen.Streamer.Client;
 using SelmeRen.Streamer.Client.Auth;
 using SelmeRen.Streamer.Message.Control;
@@ -93,6 +96,28 @@ namespace SelmeRen.Tests
         }
 
         [Fact]
+        public void ConcurrentSubscribesAndUnsubscribesEachGetTheirOwnResponse()
+        {
+            using (StandInServer server = StandIn.Start(o => o.MaxEntitlementsPerSubscription = 1))
+            {
+                MarketdataStream stream = StandIn.Open(server);
+                MarketdataType[] quotes = { MarketdataType.Quote_L1 };
+                string[][] symbols = { new[] { "AAPL", "MSFT", "NOPE" }, new[] { "BAD1", "BAD2", "IBM" } };
+                Task.WaitAll(symbols.Select(own => Task.Run(() =>
+                {
+                    for (int i = 0; i < 5; i++)
+                    {
+                        SubscribeResponse subscribed = stream.Subscribe(own, quotes);
+                        Assert.Equal(own, subscribed.Subscribed.Select(e => e.Symbol).Concat(subscribed.InvalidSymbols).OrderBy(x => x, StringComparer.Ordinal));
+                        UnsubscribeResponse unsubscribed = stream.Unsubscribe(own, quotes);
+                        Assert.Subset(new HashSet<string>(own), new HashSet<string>(unsubscribed.Unsubscribed.Select(e => e.Symbol)));
+                    }
+                })).ToArray());
+                stream.Close();
+            }
+        }
+
+        [Fact]
         public void OAuthTokenIsReplacedOnlyWithTheRightPreviousToken()
         {
             using (StandInServer server = StandIn.Start())
@@ -132,8 +157,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(STATE.OPEN, stream.State);
                 stream.Close();
 
-                StreamException e = Assert.Throws<StreamException>(() => StandIn.Open(server, config, new EnduserCredentials("1234", "user", "wrong")));
-                Assert.Contains("401", e.Message);
+                Assert.Throws<AuthException>(() => StandIn.Open(server, config, new EnduserCredentials("1234", "user", "wrong")));
             }
         }
     }

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using SelmeRen.Streamer.Client;
+using SelmeRen.Streamer.Client.Atmosphere;
 using SelmeRen.Streamer.Client.Auth;
 using SelmeRen.Streamer.Message.Control;
 using SelmeRen.Streamer.Message.Marketdata;
@@ -78,6 +80,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(1250000, price.AccumulatedVolume);
                 Assert.Equal(100, price.LastTradeSize);
                 Assert.Equal(1700000000400, price.LastTradeTime);
+                Assert.Equal(new[] { "A\\B", "C\tD" }, stream.Subscribe(new[] { "A\\B", "C\tD" }, L1).InvalidSymbols);
                 stream.Close();
             }
         }
@@ -126,6 +129,39 @@ namespace SelmeRen.Tests
             {
                 MarketdataStream stream = StandIn.Open(server);
                 Assert.Throws<ArgumentException>(() => stream.Subscribe(new string[0], L1));
+                stream.Close();
+            }
+        }
+
+        [Fact]
+        public void CharactersSplitAcrossReadsKeepTheFramesWhole()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                ConcurrentQueue<Exception> errors = new ConcurrentQueue<Exception>();
+                MarketdataStream stream = StandIn.Open(server, new StreamConfig().Transport(new HttpStreamingTransportConfig().ReadBufferSize(1)));
+                stream.OnError = errors.Enqueue;
+
+                server.CloseConnections(503, "Börse geschlossen");
+
+                Assert.True(StandIn.Until(() => errors.Any(e => e.Message.Contains("503 Börse geschlossen"))));
+            }
+        }
+
+        [Fact]
+        public void FrameWithoutContentIsPassedOver()
+        {
+            Assert.Equal(new[] { "abc", "de" }, new AtmosphereFrameDecoder().Decode("0|3|abc2|de".ToCharArray(), 0).Select(f => new string(f)));
+        }
+
+        [Fact]
+        public void ServerIsNotUpWhenThePingFails()
+        {
+            using (StandInServer server = StandIn.Start())
+            {
+                MarketdataStream stream = StandIn.Open(server);
+                Stream inner = (Stream)typeof(MarketdataStream).GetField("stream", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stream);
+                Assert.False(inner.isServerUp());
                 stream.Close();
             }
         }

@@ -885,11 +885,18 @@ namespace SelmeRen.Streamer.Client
 
             try
             {
-                while( remainingAttempts > 0)
+                while( remainingAttempts > 0 && _isReconnect)
                 {
                     remainingAttempts--;
                     log.Debug("Attempting reconnect.");
-                    reconnectResponse = Reopen();
+                    try
+                    {
+                        reconnectResponse = Reopen();
+                    }
+                    catch (Exception e) when (remainingAttempts > 0)
+                    {
+                        log.Debug(e, "Reconnect attempt failed.");
+                    }
 
                     //The only time a reconnect will not return an exception is if the server accepts the reconnection
                     if (reconnectResponse != null && reconnectResponse.Code == 200)
@@ -897,6 +904,7 @@ namespace SelmeRen.Streamer.Client
                         log.Debug("Successfully reconnected");
                         break;
                     }
+                    Close(); // the next attempt reopens a closed stream
                 }
 
                 if (reconnectResponse != null && reconnectResponse.Code == 200)
@@ -931,18 +939,25 @@ namespace SelmeRen.Streamer.Client
             request.Method = "GET";
             request.KeepAlive = false;
 
-            using (var response = (HttpWebResponse)request.GetResponse())
+            try
             {
-                if(response.StatusCode == HttpStatusCode.OK)
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
-                    retValue = true;
-                }
-                else
-                {
-                    log.Error("Ping request to {0} failed with status code: {1}", pingUrl, response.StatusCode);
-                }
+                    if(response.StatusCode == HttpStatusCode.OK)
+                    {
+                        retValue = true;
+                    }
+                    else
+                    {
+                        log.Error("Ping request to {0} failed with status code: {1}", pingUrl, response.StatusCode);
+                    }
 
-                response.Close();
+                    response.Close();
+                }
+            }
+            catch (WebException e)
+            {
+                log.Error("Ping request to {0} failed: {1}", pingUrl, e.Message);
             }
 
             return retValue;

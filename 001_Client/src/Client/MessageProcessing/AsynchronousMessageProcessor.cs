@@ -89,7 +89,7 @@ namespace SelmeRen.Streamer.Client.MessageProcessing
         private static long GetHighResolutionTimestamp()
         {
             long stopwatchTicks = Stopwatch.GetTimestamp();
-            return (stopwatchTicks * 1_000_000_000L) / Stopwatch.Frequency;
+            return (long)(stopwatchTicks * (1_000_000_000.0 / Stopwatch.Frequency));
         }
 
         public int GetMessageQueueSize()

@@ -48,7 +48,7 @@ namespace SelmeRen.Streamer.Client.MessageProcessing
         private static long GetHighResolutionTimestamp()
         {
             long stopwatchTicks = System.Diagnostics.Stopwatch.GetTimestamp();
-            return (stopwatchTicks * 1_000_000_000L) / System.Diagnostics.Stopwatch.Frequency;
+            return (long)(stopwatchTicks * (1_000_000_000.0 / System.Diagnostics.Stopwatch.Frequency));
         }
 
         public override IStreamMetrics GetMetrics()

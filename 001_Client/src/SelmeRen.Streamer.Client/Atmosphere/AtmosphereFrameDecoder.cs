@@ -86,7 +86,7 @@ namespace SelmeRen.Streamer.Client.Atmosphere
 						contentbuffer = new char[(int)Math.Min(length, (uint)(input.Length - i - 1))];
 						contentbufferpos = 0;
 						remaining = length;
-						foundRemaining = true;
+						foundRemaining = length > 0;	// a frame without content carries nothing
 						
 						lengthbufferpos = 0;
 						

@@ -100,6 +100,7 @@ namespace SelmeRen.Streamer.Client.Auth
 			catch (Exception e)
 			{
 				log.Debug(e, "Bad request");
+				throw;
 			}
 			
 			if (sid == null)

@@ -90,7 +90,7 @@ namespace SelmeRen.Streamer.Client.Qitch
       }
       
       public static long UInt32 ( byte[] src, int offset ) {
-      return Convert.ToUInt32 ( Bytes.Getint ( src, offset ) );
+      return unchecked ( ( uint ) Bytes.Getint ( src, offset ) );
       }
 
       public static long Int64 ( byte[] src, int offset ) {

@@ -409,6 +409,7 @@ namespace SelmeRen.Streamer.Client
             {
                 throw new ArgumentException("Types cannot be empty");
             }
+            lock (subscribeMessageTracker) // one call's responses at a time in the shared tracker
             try
             {
                 List<SubscribeRequest> requests = PrepareRequests(symbols, types, options, ActionType.SUBSCRIBE);
@@ -832,6 +833,7 @@ namespace SelmeRen.Streamer.Client
             {
                 throw new ArgumentException("Types cannot be empty");
             }
+            lock (unsubscribeMessageTracker) // one call's responses at a time in the shared tracker
             try
             {
                 List<SubscribeRequest> requests = PrepareRequests(symbols, types, options, ActionType.UNSUBSCRIBE);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -47,12 +48,14 @@ namespace SelmeRen.Streamer.Json
             this.writers[typeof(float)] = delegate(object v, JsonStream s)
                                               {
                                                   JsonStreamImpl stream = (JsonStreamImpl) s;
-                                                  stream.Buffer.Append((float) v);
+                                                  float val = (float) v;
+                                                  stream.Buffer.Append(float.IsFinite(val) ? val.ToString(CultureInfo.InvariantCulture) : "null");
                                               };
             this.writers[typeof(double)] = delegate(object v, JsonStream s)
                                                {
                                                    JsonStreamImpl stream = (JsonStreamImpl) s;
-                                                   stream.Buffer.Append((double) v);
+                                                   double val = (double) v;
+                                                   stream.Buffer.Append(double.IsFinite(val) ? val.ToString(CultureInfo.InvariantCulture) : "null");
                                                };
             this.writers[typeof(bool)] = delegate(object v, JsonStream s)
                                              {
@@ -84,32 +87,32 @@ namespace SelmeRen.Streamer.Json
                         switch (c)
                         {
                             case '\\':
-                                sb.Append("\\\\\\\\");
+                                sb.Append("\\\\");
                                 break;
                             case '\"':
                                 sb.Append("\\");
                                 sb.Append(c);
                                 break;
                             case '\b':
-                                sb.Append("\\\\b");
+                                sb.Append("\\b");
                                 break;
                             case '\t':
-                                sb.Append("\\\\t");
+                                sb.Append("\\t");
                                 break;
                             case '\n':
-                                sb.Append("\\\\n");
+                                sb.Append("\\n");
                                 break;
                             case '\f':
-                                sb.Append("\\\\f");
+                                sb.Append("\\f");
                                 break;
                             case '\r':
-                                sb.Append("\\\\r");
+                                sb.Append("\\r");
                                 break;
                             default:
                                 if (c < ' ') //unicode control character values are all less than space character (0x20)
                                 {
                                     String t = "000" + String.Format("{0:X}", (int)c); //adding on bogus prefixes to ensure output number is always 4 digits
-                                    sb.Append("\\\\u" + t.Substring(t.Length - 4));
+                                    sb.Append("\\u" + t.Substring(t.Length - 4));
                                 }
                                 else
                                 {

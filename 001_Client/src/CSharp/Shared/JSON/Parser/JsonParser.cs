@@ -398,6 +398,7 @@ namespace SelmeRen.Streamer.Json.Parser {
         #region State-functions
 
         private ParseFunction ParseRoot(JsonElement result, ref bool doreturn) {
+            SkipWs();
             switch (c) {
                 case JSON.BEGIN_OBJECT:
                     return ParseBeginObject;

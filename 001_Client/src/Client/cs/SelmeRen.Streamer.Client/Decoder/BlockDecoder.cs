@@ -135,8 +135,8 @@ namespace SelmeRen.Streamer.Client.Qitch
 				else 
 				{
 					Array.Copy( bytes, offset, buffer, bufferPosition, length );
-					messagelength = remainder + length;
-					bufferPosition = remainder + length;
+					messagelength = bufferPosition + length;
+					bufferPosition += length;
 				}
 				doflip = true;
 			}

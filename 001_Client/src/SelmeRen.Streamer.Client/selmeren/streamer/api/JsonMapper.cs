@@ -100,6 +100,15 @@ namespace SelmeRen.Streamer.Json
 						beginobject ();
 						break;
 					case JsonElement.JsonElementType.END_OBJECT:
+						if (skip.DoSkip)
+						{
+							skip.Unskip ();
+							if (skip.DoSkip)
+							{
+								break;	// the end of an object within a skipped member
+							}
+							mapping = mappingstack.Pop ();	// the object's last member was skipped
+						}
 						object o = value;
 						value = valuestack.Count > 0 ? valuestack.Pop () : o;
 						if (json.ArrayIndex > -1)
@@ -123,6 +132,11 @@ namespace SelmeRen.Streamer.Json
 						beginarray ();
 						break;
 					case JsonElement.JsonElementType.END_ARRAY:
+						if (skip.DoSkip)
+						{
+							skip.Unskip ();	// the end of an array within a skipped member
+							break;
+						}
 						o = ((May) value).Value;
 						value = valuestack.Count > 0 ? valuestack.Pop () : o;
 						if (json.ArrayIndex > -1)
@@ -142,6 +156,10 @@ namespace SelmeRen.Streamer.Json
 						Member (json.Name.Value);
 						break;
 					case JsonElement.JsonElementType.VALUE:
+						if (json.ArrayIndex > -1 && skip.DoSkip)
+						{
+							break;	// an element of a skipped array
+						}
 						if (json.ArrayIndex > -1)
 						{
 							switch (json.ValueType)
@@ -283,6 +301,7 @@ namespace SelmeRen.Streamer.Json
 		{
 			if (skip.DoSkip)
 			{
+				skip.Skip ();
 				return;
 			}
 			
@@ -290,7 +309,7 @@ namespace SelmeRen.Streamer.Json
 			{
 				valuestack.Push (value);
 			}
-			value = LazyList.Clear ();
+			value = new May ();
 			mappingstack.Push (mapping);
 			if (mapping is Typed)
 			{

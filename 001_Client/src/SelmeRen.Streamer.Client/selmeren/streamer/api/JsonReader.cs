@@ -145,7 +145,11 @@ namespace SelmeRen.Streamer.Json
 						}
 						break;
 					case JsonElement.JsonElementType.END_OBJECT:
-						if (json.Name != null)
+						if (mapping == null)
+						{
+							// unmapped member - ignored
+						}
+						else if (json.Name != null)
 						{
 							result = mapping.End (json.Name.Value);
 						}
@@ -174,7 +178,11 @@ namespace SelmeRen.Streamer.Json
 						}
 						break;
 					case JsonElement.JsonElementType.END_ARRAY:
-						if (json.Name != null)
+						if (mapping == null)
+						{
+							// unmapped member - ignored
+						}
+						else if (json.Name != null)
 						{
 							result = mapping.End (json.Name.Value);
 						}

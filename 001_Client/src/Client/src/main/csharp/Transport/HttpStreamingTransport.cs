@@ -224,6 +224,7 @@ namespace SelmeRen.Streamer.Client.Transport
             using (var stream = (System.IO.Stream)param)
             {
                 var buffer = new byte[ReadBufferSize];
+                var utf8 = System.Text.Encoding.UTF8.GetDecoder(); // keeps a character split across reads
 
                 try
                 {
@@ -237,8 +238,12 @@ namespace SelmeRen.Streamer.Client.Transport
 
                         if (!isBinary)
                         {
-                            var chars = System.Text.Encoding.UTF8.GetChars(buffer, 0, bytesread);
-                            CallOnText(chars);
+                            var chars = new char[utf8.GetCharCount(buffer, 0, bytesread)];
+                            utf8.GetChars(buffer, 0, bytesread, chars, 0);
+                            if (chars.Length > 0) // a read may hold only part of a character
+                            {
+                                CallOnText(chars);
+                            }
                         }
                         else
                         {
@@ -377,6 +382,7 @@ namespace SelmeRen.Streamer.Client.Transport
             catch (Exception e)
             {
                 log.Debug(string.Format("There was a problem sending the request to the server. Reason: {0}", e));
+                throw;
             }
 
             using (var response = (HttpWebResponse)request.GetResponse())

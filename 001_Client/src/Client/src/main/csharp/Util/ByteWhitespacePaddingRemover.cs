@@ -32,7 +32,14 @@ namespace SelmeRen.Streamer.Client.Util
                     return;
                 }
                 isStillReadingPadding = false;
-                onBytes(bytes);
+                var padding = 0;
+                while (IsPadding((char)bytes[padding]))
+                {
+                    padding++;
+                }
+                var intout = new byte[bytes.Length - padding];
+                Array.Copy(bytes, padding, intout, 0, intout.Length);
+                onBytes(intout);
             }
             else
             {

@@ -417,7 +417,7 @@ namespace SelmeRen.Streamer.Melletia
                         value = (double)(UnderlyerPrice - Strike);
                     else
                         value = (double)(Strike - UnderlyerPrice);
-                    intrinsicValue = Math.Round(value, 5);
+                    intrinsicValue = Math.Round(Math.Max(value, 0), 5);
                     intrinsicValueValid = true;
                 }
                 return intrinsicValue;
