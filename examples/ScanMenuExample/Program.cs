@@ -2,7 +2,7 @@ using System;
 
 namespace ScanMenuExample
 {
-    // Prints the scan menu of 002_ManagedCodeUtil.
+    // Prints the scan menu of ManagedCodeUtil.
     public static class Program
     {
         public static void Main()
