@@ -79,7 +79,7 @@ namespace SelmeRen.Streamer.Client
         private volatile ConcurrentDictionary<int, string> symbols;
         private volatile LocateCodeInjector injector;
         private volatile RequestHandler requestHandler;
-        private volatile String trackingid = AtmosphereProtocol.INTITAL_TRACKINGID;
+        private volatile String trackingid = AtmosphereProtocol.INITIAL_TRACKINGID;
         private String uri;
         private volatile int checkinterval;
         private long lastreceived;
@@ -114,7 +114,7 @@ namespace SelmeRen.Streamer.Client
 
             this.messagehandlers = new Dictionary<Type, HandleMessage>();
             messagehandlers[typeof(ConnectResponse)] = (StreamMessage m) => HandleConnectResponse((ConnectResponse)m);
-            messagehandlers[typeof(ReconnectResponse)] = (StreamMessage m) => handleReconnectionMesssage((ReconnectResponse)m);
+            messagehandlers[typeof(ReconnectResponse)] = (StreamMessage m) => handleReconnectionMessage((ReconnectResponse)m);
             messagehandlers[typeof(Heartbeat)] = (StreamMessage m) => HandleHeartbeat((Heartbeat)m);
             messagehandlers[typeof(SubscribeResponse)] = (StreamMessage m) => HandleResponse((ResponseMessage)m);
             messagehandlers[typeof(UnsubscribeResponse)] = (StreamMessage m) => HandleResponse((ResponseMessage)m);
@@ -351,7 +351,7 @@ namespace SelmeRen.Streamer.Client
             authtoken = Authenticate(credentials);
             log.Debug("Authenticated token {0}", authtoken != null ? authtoken.GetType().Name : null);
 
-            transport.OnText = new TextWhitespacePaddingRemover(OnTransortText).OnText;
+            transport.OnText = new TextWhitespacePaddingRemover(OnTransportText).OnText;
             transport.OnBytes = new ByteWhitespacePaddingRemover(OnTransportBytes).OnBytes;
             transport.OnError = OnTransportError;
             transport.OnEndOfStream = OnTransportEndOfStream;
@@ -402,7 +402,7 @@ namespace SelmeRen.Streamer.Client
 
             log.Debug("Authenticated token {0}", authtoken != null ? authtoken.GetType().Name : null);
 
-            transport.OnText = new TextWhitespacePaddingRemover(OnTransortText).OnText;
+            transport.OnText = new TextWhitespacePaddingRemover(OnTransportText).OnText;
             transport.OnBytes = new ByteWhitespacePaddingRemover(OnTransportBytes).OnBytes;
             transport.OnError = OnTransportError;
             transport.OnEndOfStream = OnTransportEndOfStream;
@@ -523,7 +523,7 @@ namespace SelmeRen.Streamer.Client
             throw new ArgumentException("Unsupported credential type");
         }
 
-        private void OnTransortText(char[] text)
+        private void OnTransportText(char[] text)
         {
             List<char[]> frames = framedecoder.Decode(text, 0);
             if (frames == null)
@@ -545,7 +545,7 @@ namespace SelmeRen.Streamer.Client
 
         private void SaveTrackingId(char[] text)
         {
-            string newid = AtmospherProtocolMessage.TrackingId(text);
+            string newid = AtmosphereProtocolMessage.TrackingId(text);
             log.Debug("Received atmosphere protocol message, tracking id '{0}'", newid);
             trackingid = newid;
         }
@@ -553,7 +553,7 @@ namespace SelmeRen.Streamer.Client
         private void ResetTrackingId()
         {
             previousTrackingId = trackingid;
-            trackingid = AtmosphereProtocol.INTITAL_TRACKINGID;
+            trackingid = AtmosphereProtocol.INITIAL_TRACKINGID;
             log.Debug("Updating tracking id from: {0} -> {1}", previousTrackingId, trackingid);
         }
 
@@ -706,7 +706,7 @@ namespace SelmeRen.Streamer.Client
             }
         }
 
-        private void handleReconnectionMesssage(ReconnectResponse msg)
+        private void handleReconnectionMessage(ReconnectResponse msg)
         {
             this.checkinterval = msg.FlowControlCheckInterval;
             this.reconnectResponse = msg;
@@ -988,11 +988,11 @@ namespace SelmeRen.Streamer.Client
             Interlocked.Exchange(ref lastreceived, seq);
             if (seq % checkinterval == 0)
             {
-                SendFlowMessageAscyn();
+                SendFlowMessageAsync();
             }
         }
 
-        private void SendFlowMessageAscyn()
+        private void SendFlowMessageAsync()
         {
             if (Interlocked.CompareExchange(ref sendflowmessageinprogress, 1, 0) == 1)
             {

@@ -33,14 +33,14 @@ namespace SelmeRen.Streamer.Client
                     log.Debug ("Skipped {0} whitespaces of {1} characters", paddingSize, text.Length);
                 }
 
-                var remaingsChars = text.Length - paddingSize;
+                var remainingChars = text.Length - paddingSize;
                 
-                if (remaingsChars == 0) {
+                if (remainingChars == 0) {
                     return;
                 }
 
-                var remainingText = new char[remaingsChars];
-                Array.Copy (text, paddingSize, remainingText, 0, remaingsChars);
+                var remainingText = new char[remainingChars];
+                Array.Copy (text, paddingSize, remainingText, 0, remainingChars);
 
                 onText (remainingText);
 

@@ -11,7 +11,7 @@ namespace SelmeRen.Streamer.Json
 		readonly JsonPullParser parser;
 		readonly Dictionary<string, object> mappings;
 		
-		readonly May LazyList = new May();
+		readonly LazyList rootlist = new LazyList();
 		
 		readonly Skipping skip = new Skipping();
 		
@@ -137,7 +137,7 @@ namespace SelmeRen.Streamer.Json
 							skip.Unskip ();	// the end of an array within a skipped member
 							break;
 						}
-						o = ((May) value).Value;
+						o = ((LazyList) value).Value;
 						value = valuestack.Count > 0 ? valuestack.Pop () : o;
 						if (json.ArrayIndex > -1)
 						{
@@ -235,7 +235,7 @@ namespace SelmeRen.Streamer.Json
 			}
 			
 			// clear any state in case we want to use this instance again & prevent any possible memory leaks
-			LazyList.Value = null;
+			rootlist.Value = null;
 			mappingstack.Clear ();
 			mapping = null;
 			valuestack.Clear ();
@@ -288,8 +288,8 @@ namespace SelmeRen.Streamer.Json
 		{
 			if (rootmapping != null)
 			{
-				LazyList.Value = ((Instantiatable) rootmapping).New ();
-				value = LazyList;
+				rootlist.Value = ((Instantiatable) rootmapping).New ();
+				value = rootlist;
 				mappingstack.Push (rootmapping);
 				mapping = ((Typed) rootmapping).Type ();
 			}
@@ -309,7 +309,7 @@ namespace SelmeRen.Streamer.Json
 			{
 				valuestack.Push (value);
 			}
-			value = new May ();
+			value = new LazyList ();
 			mappingstack.Push (mapping);
 			if (mapping is Typed)
 			{
@@ -446,7 +446,7 @@ namespace SelmeRen.Streamer.Json
 		void StringArrayElement (int index, string value)
 		{
 			object m = mappingstack.Peek ();
-			May al = (May) this.value;
+			LazyList al = (LazyList) this.value;
 			if (al.Value == null)
 			{
 				al.Value = ((Instantiatable) m).New ();
@@ -457,7 +457,7 @@ namespace SelmeRen.Streamer.Json
 		private void LongArrayElement (int index, long value)
 		{
 			object m = mappingstack.Peek ();
-			May al = (May) this.value;
+			LazyList al = (LazyList) this.value;
 			List<long> list = (List<long>) al.Value;
 			if (list == null)
 			{
@@ -470,7 +470,7 @@ namespace SelmeRen.Streamer.Json
 		private void DoubleArrayElement (int index, double value)
 		{
 			object m = mappingstack.Peek ();
-			May al = (May) this.value;
+			LazyList al = (LazyList) this.value;
 			List<double> list = (List<double>) al.Value;
 			if (list == null)
 			{
@@ -483,7 +483,7 @@ namespace SelmeRen.Streamer.Json
 		private void BoolArrayElement (int index, bool value)
 		{
 			object m = mappingstack.Peek ();
-			May al = (May) this.value;
+			LazyList al = (LazyList) this.value;
 			List<bool> list = (List<bool>) al.Value;
 			if (al.Value == null)
 			{
@@ -501,7 +501,7 @@ namespace SelmeRen.Streamer.Json
 		private void ObjectArrayElement (int index, object value)
 		{
 			object m = mappingstack.Peek ();
-			May al = (May) this.value;
+			LazyList al = (LazyList) this.value;
 			if (al.Value == null)
 			{
 				al.Value = ((Instantiatable) m).New ();
@@ -510,13 +510,13 @@ namespace SelmeRen.Streamer.Json
 			mapping = ((Typed) m).Type ();
 		}
 		
-		class May
+		class LazyList
 		{
-			public May () {}
+			public LazyList () {}
 			
 			public object Value { get; set; }
 			
-			public May Clear ()
+			public LazyList Clear ()
 			{
 				Value = null;
 				return this;

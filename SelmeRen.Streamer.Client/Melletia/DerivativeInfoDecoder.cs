@@ -23,7 +23,7 @@ namespace SelmeRen.Streamer.Melletia
 		private int symbollengthadjustment;
 		private int rootsymbollengthadjustment;
 
-		private Boolean symbolvallid;
+		private Boolean symbolvalid;
 		private String symbol;
 		private Boolean rootsymbolvalid;
 		private String rootsymbol;
@@ -67,7 +67,7 @@ namespace SelmeRen.Streamer.Melletia
 			symbollengthadjustment = 0;
 			rootsymbollengthadjustment = 0;
 
-			symbolvallid = false;
+			symbolvalid = false;
 			symbol = null;
 			rootsymbolvalid = false;
 			rootsymbol = null;
@@ -96,10 +96,10 @@ namespace SelmeRen.Streamer.Melletia
 		{
 			get
 			{
-				if (!symbolvallid)
+				if (!symbolvalid)
 				{
 					symbol = MelletiaWireformat.String(buffer, SYMBOL_OFFSET, MelletiaWireformat.SYMBOL_LENGTH + symbollengthadjustment);
-					symbolvallid = true;
+					symbolvalid = true;
 				}
 				return symbol;
 			}

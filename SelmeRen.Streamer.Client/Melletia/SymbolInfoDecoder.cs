@@ -133,11 +133,11 @@ namespace SelmeRen.Streamer.Melletia
             {
                 if (!this.haltstatusvalid)
                 {
-                    this.haltsatus = MelletiaWireformat.SByteNoNull(this.buffer, HALTSTATUS_OFFSET);
+                    this.haltstatus = MelletiaWireformat.SByteNoNull(this.buffer, HALTSTATUS_OFFSET);
                     this.haltstatusvalid = true;
                 }
 
-                return this.haltsatus;
+                return this.haltstatus;
             }
         }
 
@@ -278,7 +278,7 @@ namespace SelmeRen.Streamer.Melletia
             this.currency = null;
 
             this.haltstatusvalid = false;
-            this.haltsatus = null;
+            this.haltstatus = null;
 
             this.haltindicatorvalid = false;
             this.haltindicator = null;
@@ -322,7 +322,7 @@ namespace SelmeRen.Streamer.Melletia
         
         private bool haltstatusvalid;
 
-        private sbyte? haltsatus;
+        private sbyte? haltstatus;
 
         private bool haltindicatorvalid;
 

@@ -4,9 +4,9 @@ namespace SelmeRen.Streamer.Melletia
     {
         public static readonly int EXCODE_OFFSET = 1;
 
-        public static readonly int CURRENCY_OFSSET = EXCODE_OFFSET + MelletiaWireformat.EXCODE_LENGTH;
+        public static readonly int CURRENCY_OFFSET = EXCODE_OFFSET + MelletiaWireformat.EXCODE_LENGTH;
 
-        public static readonly int TIMESTAMP_OFFSET = CURRENCY_OFSSET + MelletiaWireformat.CURRENCY_LENGTH;
+        public static readonly int TIMESTAMP_OFFSET = CURRENCY_OFFSET + MelletiaWireformat.CURRENCY_LENGTH;
 
         public static readonly int SYMBOL_OFFSET = TIMESTAMP_OFFSET + MelletiaWireformat.LONG_LENGTH;
 

@@ -144,7 +144,7 @@ namespace SelmeRen.Streamer.Melletia
             {
                 if (!this.currencyidvalid)
                 {
-                    this.currencyid = MelletiaWireformat.String(this.buffer, CURRENCY_OFSSET, MelletiaWireformat.CURRENCY_LENGTH);
+                    this.currencyid = MelletiaWireformat.String(this.buffer, CURRENCY_OFFSET, MelletiaWireformat.CURRENCY_LENGTH);
                     this.currencyidvalid = true;
                 }
 

@@ -71,11 +71,11 @@ namespace SelmeRen.Streamer.Melletia
             {
                 if (!this.haltstatusvalid)
                 {
-                    this.haltstauts = MelletiaWireformat.SByteNoNull(this.buffer, HALTSTATUS_OFFSET);
+                    this.haltstatus = MelletiaWireformat.SByteNoNull(this.buffer, HALTSTATUS_OFFSET);
                     this.haltstatusvalid = true;
                 }
 
-                return this.haltstauts;
+                return this.haltstatus;
             }
         }
 
@@ -225,7 +225,7 @@ namespace SelmeRen.Streamer.Melletia
             this.symbol = null;
 
             this.haltstatusvalid = false;
-            this.haltstauts = null;
+            this.haltstatus = null;
 
             this.haltindicatorvalid = false;
             this.haltindicator = null;
@@ -260,7 +260,7 @@ namespace SelmeRen.Streamer.Melletia
 
         private bool haltstatusvalid;
 
-        private sbyte? haltstauts;
+        private sbyte? haltstatus;
 
         private bool haltindicatorvalid;
 

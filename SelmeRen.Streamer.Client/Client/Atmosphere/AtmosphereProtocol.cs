@@ -12,7 +12,7 @@ namespace SelmeRen.Streamer.Client.Atmosphere
 		/// <summary>
 		/// The first tracking id to be used in requests.
 		/// </summary>
-		public static readonly string INTITAL_TRACKINGID = "0";
+		public static readonly string INITIAL_TRACKINGID = "0";
 		
 		/// <summary>
 		/// The message type implict tells the transport.

@@ -52,7 +52,7 @@ namespace SelmeRen.Streamer.Client.Json
 			/// <see cref="Data.IntervalData"/>
 			public static readonly string INTERVAL = "D8";
 			/// <see cref="Data.HousePositionData"/>
-			public static readonly string NETHOUSEPOSTION = "D9";
+			public static readonly string NETHOUSEPOSITION = "D9";
 			///	<see cref="Data.SymbolInfo"/>
 			public static readonly string SYMBOLINFO = "D10";
 			/// <see cref="Data.SymbolStatusData"/>

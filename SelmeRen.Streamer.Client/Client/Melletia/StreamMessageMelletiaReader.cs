@@ -418,11 +418,8 @@ namespace SelmeRen.Streamer.Client.Melletia
                 return null;
             }
 
-            var temp = referenceprice != null ? (double?)Math.Abs((referenceprice - nearindicativeprice)?? 0) / referenceprice : null;
-            var temp2 = temp != null ? (double?)(temp * 100) : null;
-            var temp3 = temp2 != null ? (double?)(temp2 * 100) : null;
-            var priceVariation =  (double?)(Math.Round(temp3?? 0)/100);
-            return priceVariation;
+            double percent = Math.Abs(referenceprice.Value - nearindicativeprice.Value) / referenceprice.Value * 100;
+            return Math.Round(percent * 100) / 100;
         }
 
         private Alert ReadAlert(byte[] bytes)

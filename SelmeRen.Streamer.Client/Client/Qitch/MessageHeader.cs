@@ -16,8 +16,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 
         public static byte[] Length(byte[] dst, int offset, int val) 
         {
-            short temp = System.Convert.ToInt16(val);
-            return Bytes.Putshort(dst, offset, temp);
+            return Bytes.Putshort(dst, offset, System.Convert.ToInt16(val));
         }
 
         public static int Type(byte[] src, int offset)

@@ -6,7 +6,6 @@ using SelmeRen.Streamer.Client.Transport;
 using SelmeRen.Streamer.Message;
 using SelmeRen.Streamer.Message.Control;
 using SelmeRen.Streamer.SMessage;
-using ControlMessageDecoder = SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder;
 using DataEncoder = SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder;
 
 namespace SelmeRen.Streamer.Client.Request
@@ -23,8 +22,8 @@ namespace SelmeRen.Streamer.Client.Request
             this.qitchEncoder = new QitchEncoder(new BlockEncoder.Builder()
                 .Encoder(
                     new MessageEncoder.Builder()
-                    .Add(typeof(SubscribeRequest),  new ControlMessageDecoder.SubscribeMessageEncoder())
-                    .Add(typeof(StatsMessage),      new ControlMessageDecoder.StatsMessageEncoder())
+                    .Add(typeof(SubscribeRequest),  new DataEncoder.SubscribeMessageEncoder())
+                    .Add(typeof(StatsMessage),      new DataEncoder.StatsMessageEncoder())
                     .Add(typeof(ExchangeSubscribeRequest),  new DataEncoder.ExchangeSubscribeMessageEncoder())
                     .Add(typeof(AlertSubscribeRequest),  new DataEncoder.SubUnsubAlertMessageEncoder())
                     .Build())

@@ -247,9 +247,9 @@ namespace SelmeRen.Streamer.Client.Transport
                         }
                         else
                         {
-                            var intout = new byte[bytesread];
-                            Array.Copy(buffer, intout, bytesread);
-                            CallOnBytes(intout);
+                            var received = new byte[bytesread];
+                            Array.Copy(buffer, received, bytesread);
+                            CallOnBytes(received);
                         }
                     }
                 }

@@ -37,9 +37,9 @@ namespace SelmeRen.Streamer.Client.Util
                 {
                     padding++;
                 }
-                var intout = new byte[bytes.Length - padding];
-                Array.Copy(bytes, padding, intout, 0, intout.Length);
-                onBytes(intout);
+                var remainingBytes = new byte[bytes.Length - padding];
+                Array.Copy(bytes, padding, remainingBytes, 0, remainingBytes.Length);
+                onBytes(remainingBytes);
             }
             else
             {

@@ -25,7 +25,7 @@ namespace SelmeRen.Streamer.Message.Marketdata
             private const int CASHSETTLEMENT_MASK = 16;
             private const int CASHTODAYSETTLEMENT_MASK = 32;
             private const int DELAYEDDATESETTLEMENT_MASK = 64;
-            private const int DERIVATIVERELATEDSETTLEMENT_MAKS = 128;
+            private const int DERIVATIVERELATEDSETTLEMENT_MASK = 128;
             private const int FIRMQUOTE_MASK = 1024;
             private const int LOTSOF_MASK = 1;
             private const int MARKETORDER_MASK = 512;
@@ -61,7 +61,7 @@ namespace SelmeRen.Streamer.Message.Marketdata
 
             public static bool IsDerivativeRelatedSettlement(int flags)
             {
-                return ((flags & DERIVATIVERELATEDSETTLEMENT_MAKS) > 0);
+                return ((flags & DERIVATIVERELATEDSETTLEMENT_MASK) > 0);
             }
 
             public static bool IsFirmQuote(int flags)

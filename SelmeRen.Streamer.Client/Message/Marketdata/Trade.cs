@@ -87,10 +87,10 @@ namespace SelmeRen.Streamer.Message.Marketdata
                 return (flags & CANCEL_MASK) > 0;
             }
 
-            private const int CLOSE_MAKS = 1 << 23; //8388608
+            private const int CLOSE_MASK = 1 << 23; //8388608
             public static bool IsClose(int flags)
             {
-                return (flags & CLOSE_MAKS) > 0;
+                return (flags & CLOSE_MASK) > 0;
             }
 
             private const int FROMBOOK_MASK = 1 << 26; //67108864

@@ -41,7 +41,7 @@ namespace SelmeRen.Streamer.Client.Qitch.MarketDataDefinition
             public const int UPDATELAST_MASK = 0x80000;	//Bit 19
             public const int AFTERHOURSTRADE = 0x1000; //Bit 12
             public const int IGNOREHIGHLOW_MASK = 0x2000;	//Bit 13
-            public const int PARTICIPANTONLY_MAKS = 0x4000;	//Bit 14 (aka I)
+            public const int PARTICIPANTONLY_MASK = 0x4000;	//Bit 14 (aka I)
             public const int BLOCKTRADE_MASK = 0x8000;	//Bit 15 (aka O)
             public const int IGNOREOPEN_MASK = 0x100;	//Bit 8  (aka C)
             public const int TRADETHROUGHEXEMPT = 0x200;	//Bit 9
@@ -104,7 +104,7 @@ namespace SelmeRen.Streamer.Client.Qitch.MarketDataDefinition
             }
             public static bool IsParticipantOnly(int bits)
             {
-                return (bits & PARTICIPANTONLY_MAKS) > 0;
+                return (bits & PARTICIPANTONLY_MASK) > 0;
             }
             public static bool IsBlockTrade(int bits)
             {

@@ -6,7 +6,7 @@ using SelmeRen.Streamer.Client;
 
 using SelmeRen.Streamer.Client.Qitch.Encoder;
 
-namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
+namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 {
 	class SubscribeMessageEncoder : IDataEncoder
 	{

@@ -3,9 +3,9 @@ using System.Text;
 
 namespace SelmeRen.Streamer.Client.Atmosphere
 {
-	internal static class AtmospherProtocolMessage
+	internal static class AtmosphereProtocolMessage
 	{
-        static AtmospherProtocolMessage()
+        static AtmosphereProtocolMessage()
 		{
 			Delimiter = '|';
 		}
