@@ -24,19 +24,19 @@ namespace SelmeRen.Streamer.Client.Qitch
 
         public static byte[] Messagecount(byte[] dst, int offset, int val) 
         {
-            dst[offset + 2] = System.Convert.ToByte(val);
+            dst[offset + MESSAGECOUNT_OFFSET] = System.Convert.ToByte(val);
 
             return dst;
         }
 
         public static byte Messagecount(byte[] src, int offset) 
         {
-            return (byte)(src[offset + 2]);
+            return src[offset + MESSAGECOUNT_OFFSET];
         }
 
         public static byte[] Reserved(byte[] dst, int offset, byte val) 
         { 
-            dst[offset + 3] = (byte)(val);
+            dst[offset + RESERVED_OFFSET] = val;
 
             return dst;
         }
@@ -44,12 +44,12 @@ namespace SelmeRen.Streamer.Client.Qitch
 
        public static byte[] Sequence(byte[] dst, int offset, long val)
         {
-            return Qitch.UInt32(dst, offset + 4, (long)System.Convert.ToInt32(val));
+            return Qitch.UInt32(dst, offset + SEQUENCE_OFFSET, System.Convert.ToInt32(val));
         }
 
        public static long Sequence(byte[] src, int offset)
         {
-            return Qitch.UInt32(src, offset + 4);
+            return Qitch.UInt32(src, offset + SEQUENCE_OFFSET);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 		public int Decode(State state, byte[] buffer)
 		{
 
-			if(blockDecoder.bufferLimit - blockDecoder.bufferPosition < 8) 
+			if(blockDecoder.bufferLimit - blockDecoder.bufferPosition < HeaderLengths.BLOCK_HEADER_LENGTH) 
 			{
 				return -1;
 			}

@@ -14,7 +14,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 
 		public int Decode(State state, byte[] buffer)
 		{
-			if(blockDecoder.bufferLimit - blockDecoder.bufferPosition < 3) 
+			if(blockDecoder.bufferLimit - blockDecoder.bufferPosition < HeaderLengths.MESSAGE_HEADER_LENGTH) 
 			{
 				return -1;
 			}

@@ -21,12 +21,12 @@ namespace SelmeRen.Streamer.Client.Qitch
 
         public static int Type(byte[] src, int offset)
         {
-            return src[offset + 2];
+            return src[offset + TYPE_OFFSET];
         }
 
         public static byte[] Type(byte[] dst, int offset, int val)
         {
-            dst[offset + 2] = (byte)Convert.ToByte(val);
+            dst[offset + TYPE_OFFSET] = Convert.ToByte(val);
             return dst;
         }
     }

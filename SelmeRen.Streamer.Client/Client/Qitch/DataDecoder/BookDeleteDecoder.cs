@@ -12,15 +12,15 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new BookDelete();
 
             res.Timestamp = Qitch.Timestamp(src, offset);
-            res.LocateCode = Qitch.Locatecode(src, offset + 8);
-            res.OrderReference = Qitch.Orderreference(src, offset + 12);
+            res.LocateCode = Qitch.Locatecode(src, offset + MarketDataDefinition.BookDeleteDef.SYMBOL_OFFSET);
+            res.OrderReference = Qitch.Orderreference(src, offset + MarketDataDefinition.BookDeleteDef.ORDER_REFERENCE_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 5;
+            return MarketDataDefinition.BookDeleteDef.TYPEID;
         }
 
         #endregion

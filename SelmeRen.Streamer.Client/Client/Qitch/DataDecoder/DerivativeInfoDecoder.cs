@@ -12,20 +12,20 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new DerivativeInfo();
 
             res.LocateCode = Qitch.Locatecode(src, offset);
-            res.RootSymbol = Qitch.Symbol(src, offset + 4);
-            res.Exiration = Qitch.Timestamp(src, offset + 30);
-            res.Delivery = Qitch.Timestamp(src, offset + 38);
-            res.OpenInterest = Qitch.Int64(src, offset + 46);
-            res.ContractSize = Qitch.Int32(src, offset + 54);
-            res.CallPutIndicator = Qitch.Asciichar(src, offset + 58);
-            res.MinTickSize = Qitch.Dec8double(src, offset + 59);
+            res.RootSymbol = Qitch.Symbol(src, offset + MarketDataDefinition.DerivativeInfoDef.ROOTSYMBOL_OFFSET);
+            res.Exiration = Qitch.Timestamp(src, offset + MarketDataDefinition.DerivativeInfoDef.EXPIRATION_OFFSET);
+            res.Delivery = Qitch.Timestamp(src, offset + MarketDataDefinition.DerivativeInfoDef.DELIVERY_OFFSET);
+            res.OpenInterest = Qitch.Int64(src, offset + MarketDataDefinition.DerivativeInfoDef.OPENINTEREST_OFFSET);
+            res.ContractSize = Qitch.Int32(src, offset + MarketDataDefinition.DerivativeInfoDef.CONTRACTSIZE_OFFSET);
+            res.CallPutIndicator = Qitch.Asciichar(src, offset + MarketDataDefinition.DerivativeInfoDef.CALLPUTINDICATOR_OFFSET);
+            res.MinTickSize = Qitch.Dec8double(src, offset + MarketDataDefinition.DerivativeInfoDef.MINTICKSIZE_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 12;
+            return MarketDataDefinition.DerivativeInfoDef.TYPEID;
         }
 
         #endregion

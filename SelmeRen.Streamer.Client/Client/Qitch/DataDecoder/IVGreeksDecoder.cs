@@ -12,29 +12,29 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new IVGreeks();
 
             res.LocateCode = Qitch.Locatecode(src, offset);
-            res.LastCalculation = Qitch.Timestamp(src, offset + 76);
-            res.Delta = Qitch.Dec8double(src, offset + 4);
-            res.Gamma = Qitch.Dec8double(src, offset + 12);
-            res.Vega = Qitch.Dec8double(src, offset + 20);
-            res.Rho = Qitch.Dec8double(src, offset + 28);
-            res.Theta = Qitch.Dec8double(src, offset + 36);
-            res.ImpliedVolatility = Qitch.Dec8double(src, offset + 44);
-            res.ImpliedVolatilityChange = Qitch.Dec8double(src, offset + 52);
-            res.BidImpliedVolatility = Qitch.Dec8double(src, offset + 60);
-            res.AskImpliedVolatility = Qitch.Dec8double(src, offset + 68);
-            res.Mark = Qitch.Dec8double(src, offset + 84);
-            res.IntrinsicValue = Qitch.Dec8double(src, offset + 92);
-            res.ExtrinsicValue = Qitch.Dec8double(src, offset + 100);
-            res.PreviousMark = Qitch.Dec8double(src, offset + 108);
-            res.MarkChange = Qitch.Dec8double(src, offset + 116);
-            res.MarkChangePercent = Qitch.Dec8double(src, offset + 124);
+            res.LastCalculation = Qitch.Timestamp(src, offset + MarketDataDefinition.IVGreeksDef.LAST_CALCULATION_OFFSET);
+            res.Delta = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.DELTA_OFFSET);
+            res.Gamma = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.GAMMA_OFFSET);
+            res.Vega = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.VEGA_OFFSET);
+            res.Rho = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.RHO_OFFSET);
+            res.Theta = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.THETA_OFFSET);
+            res.ImpliedVolatility = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.IMPLIED_VOLATILITY_OFFSET);
+            res.ImpliedVolatilityChange = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.IMPLIED_VOLATILITY_CHANGE_OFFSET);
+            res.BidImpliedVolatility = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.BID_IMPLIED_VOLATILITY_OFFSET);
+            res.AskImpliedVolatility = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.ASK_IMPLIED_VOLATILITY_OFFSET);
+            res.Mark = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.MARK_OFFSET);
+            res.IntrinsicValue = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.INTRINSIC_VALUE_OFFSET);
+            res.ExtrinsicValue = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.EXTRINSIC_VALUE_OFFSET);
+            res.PreviousMark = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.PREVIOUS_MARK_OFFSET);
+            res.MarkChange = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.MARK_CHANGE_OFFSET);
+            res.MarkChangePercent = Qitch.Dec8double(src, offset + MarketDataDefinition.IVGreeksDef.MARK_CHANGE_PERCENT_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 15;
+            return MarketDataDefinition.IVGreeksDef.TYPEID;
         }
 
         #endregion

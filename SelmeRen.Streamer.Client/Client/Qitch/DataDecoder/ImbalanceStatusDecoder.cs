@@ -13,23 +13,23 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new ImbalanceStatus();
 
             res.LocateCode = Qitch.Locatecode(src, offset);
-            res.ImbalanceType = Qitch.Imbalancetype(src, offset + 4);
-            res.Timestamp = Qitch.Timestamp(src, offset + 5);
-            res.ReferencePrice = Qitch.Dec8double(src, offset + 13);
-            res.Size = Qitch.Int64(src, offset + 21);
-            res.Side = Qitch.Orderside(src, offset + 29);
-            res.PairedVolume = Qitch.Int32(src, offset + 30);
-            res.NearIndicativePrice = Qitch.Dec8double(src, offset + 34);
-            res.FarIndicativePrice = Qitch.Dec8double(src, offset + 42);
-            res.PriceVariation = Qitch.Dec8double(src, offset + 50);
-            res.Symbol = Qitch.Symbol(src, offset + 58);
+            res.ImbalanceType = Qitch.Imbalancetype(src, offset + MarketDataDefinition.ImbalanceStatusDef.IMBALANCE_TYPE_OFFSET);
+            res.Timestamp = Qitch.Timestamp(src, offset + MarketDataDefinition.ImbalanceStatusDef.TIMESTAMP_OFFSET);
+            res.ReferencePrice = Qitch.Dec8double(src, offset + MarketDataDefinition.ImbalanceStatusDef.REFERENCEPRICE_OFFSET);
+            res.Size = Qitch.Int64(src, offset + MarketDataDefinition.ImbalanceStatusDef.SIZE_OFFSET);
+            res.Side = Qitch.Orderside(src, offset + MarketDataDefinition.ImbalanceStatusDef.ORDERSIDE_OFFSET);
+            res.PairedVolume = Qitch.Int32(src, offset + MarketDataDefinition.ImbalanceStatusDef.PAIREDVOLUME_OFFSET);
+            res.NearIndicativePrice = Qitch.Dec8double(src, offset + MarketDataDefinition.ImbalanceStatusDef.NEARINDICATIVEPRICE_OFFSET);
+            res.FarIndicativePrice = Qitch.Dec8double(src, offset + MarketDataDefinition.ImbalanceStatusDef.FARINDICATIVEPRICE_OFFSET);
+            res.PriceVariation = Qitch.Dec8double(src, offset + MarketDataDefinition.ImbalanceStatusDef.PRICEVARIATION_OFFSET);
+            res.Symbol = Qitch.Symbol(src, offset + MarketDataDefinition.ImbalanceStatusDef.SYMBOL_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 16;
+            return MarketDataDefinition.ImbalanceStatusDef.TYPEID;
         }
         #endregion
     }

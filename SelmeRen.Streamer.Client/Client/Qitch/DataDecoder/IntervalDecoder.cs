@@ -12,25 +12,25 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new Interval();
 
             res.Timestamp = Qitch.Timestamp(src, offset);
-            res.LocateCode = Qitch.Locatecode(src, offset + 8);
-            res.Open = Qitch.Dec8double(src, offset + 12);
-            res.Low = Qitch.Dec8double(src, offset + 20);
-            res.High = Qitch.Dec8double(src, offset + 28);
-            res.Last = Qitch.Dec8double(src, offset + 36);
-            res.Volume = Qitch.Dec8double(src, offset + 84);
-            res.StartTime = Qitch.Int64(src, offset + 52);
-            res.OpenTime = Qitch.Int64(src, offset + 60);
-            res.LastTime = Qitch.Int64(src, offset + 68);
-            res.TradeValue = Qitch.Int64(src, offset + 76);
+            res.LocateCode = Qitch.Locatecode(src, offset + MarketDataDefinition.IntervalDef.SYMBOL_OFFSET);
+            res.Open = Qitch.Dec8double(src, offset + MarketDataDefinition.IntervalDef.OPEN_OFFSET);
+            res.Low = Qitch.Dec8double(src, offset + MarketDataDefinition.IntervalDef.LOW_OFFSET);
+            res.High = Qitch.Dec8double(src, offset + MarketDataDefinition.IntervalDef.HIGH_OFFSET);
+            res.Last = Qitch.Dec8double(src, offset + MarketDataDefinition.IntervalDef.LAST_OFFSET);
+            res.Volume = Qitch.Dec8double(src, offset + MarketDataDefinition.IntervalDef.LONGDECIMALVOLUME_OFFSET);
+            res.StartTime = Qitch.Int64(src, offset + MarketDataDefinition.IntervalDef.STARTTIME_OFFSET);
+            res.OpenTime = Qitch.Int64(src, offset + MarketDataDefinition.IntervalDef.OPENTIME_OFFSET);
+            res.LastTime = Qitch.Int64(src, offset + MarketDataDefinition.IntervalDef.LASTTIME_OFFSET);
+            res.TradeValue = Qitch.Int64(src, offset + MarketDataDefinition.IntervalDef.TRADEVALUE_OFFSET);
             res.Vwap = Vwap(res);
-            res.PeriodMs = Qitch.Int32(src, offset + 92);
+            res.PeriodMs = Qitch.Int32(src, offset + MarketDataDefinition.IntervalDef.PERIODMS_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 8;
+            return MarketDataDefinition.IntervalDef.TYPEID;
         }
 
         #endregion

@@ -12,21 +12,21 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new LastSale();
 
             res.Timestamp = Qitch.Timestamp(src, offset);
-            res.LocateCode = Qitch.Locatecode(src, offset + 8);
-            res.Last = Qitch.Dec8double(src, offset + 12);
-            var prevClose = Qitch.Dec8double(src, offset + 20);
-            res.AccumulatedVolume = Qitch.Dec8double(src, offset + 42);
-            res.Tick = Qitch.Tick(src, offset + 36);
+            res.LocateCode = Qitch.Locatecode(src, offset + MarketDataDefinition.LastSaleDef.SYMBOL_OFFSET);
+            res.Last = Qitch.Dec8double(src, offset + MarketDataDefinition.LastSaleDef.LAST_OFFSET);
+            var prevClose = Qitch.Dec8double(src, offset + MarketDataDefinition.LastSaleDef.PREVCLOSE_OFFSET);
+            res.AccumulatedVolume = Qitch.Dec8double(src, offset + MarketDataDefinition.LastSaleDef.DECIMALACCUMULATEDVOLUME_OFFSET);
+            res.Tick = Qitch.Tick(src, offset + MarketDataDefinition.LastSaleDef.TICK_OFFSET);
             res.Change = Change(res, prevClose);
             res.PercentageChange = PercentChange(res, prevClose);
-            res.LastTradeExcode = Qitch.Excode(src, offset + 37);
+            res.LastTradeExcode = Qitch.Excode(src, offset + MarketDataDefinition.LastSaleDef.LASTTRADE_EXCODE_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 13;
+            return MarketDataDefinition.LastSaleDef.TYPEID;
         }
 
         #endregion

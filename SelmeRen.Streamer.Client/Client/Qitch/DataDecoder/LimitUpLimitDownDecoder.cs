@@ -12,10 +12,10 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new LimitUpLimitDown();
 
             res.LocateCode = Qitch.Int32(src, offset);
-            res.EffectiveTime = Qitch.Timestamp(src, offset + 5);
-            res.LowerLimit = Qitch.Dec8double(src, offset + 13);
-            res.UpperLimit = Qitch.Dec8double(src, offset + 21);
-            var flags = Qitch.Sbyte(src, offset + 4);
+            res.EffectiveTime = Qitch.Timestamp(src, offset + MarketDataDefinition.LimitUpLimitDownDef.EFFECTIVETIME_OFFSET);
+            res.LowerLimit = Qitch.Dec8double(src, offset + MarketDataDefinition.LimitUpLimitDownDef.LOWERLIMIT_OFFSET);
+            res.UpperLimit = Qitch.Dec8double(src, offset + MarketDataDefinition.LimitUpLimitDownDef.UPPERLIMIT_OFFSET);
+            var flags = Qitch.Sbyte(src, offset + MarketDataDefinition.LimitUpLimitDownDef.PRICEBANDINDICATOR_OFFSET);
             res.BidNotExecutable = (flags & 0x1) > 0;
             res.AskNotExecutable = (flags & 0x2) > 0;
 
@@ -24,7 +24,7 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
 
         public int Type()
         {
-            return 14;
+            return MarketDataDefinition.LimitUpLimitDownDef.TYPEID;
         }
 
         #endregion

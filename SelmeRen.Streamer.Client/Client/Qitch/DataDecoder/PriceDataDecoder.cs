@@ -15,47 +15,47 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
             var res = new PriceData();
 
             res.Timestamp = Qitch.Timestamp(src, offset);
-            res.LocateCode = Qitch.Locatecode(src, offset + 8);
-            res.Last = Qitch.Dec8double(src, offset + 12);
-            res.PreviousClose = Qitch.Dec8double(src, offset + 20);
-            res.Open = Qitch.Dec8double(src, offset + 28);
-            res.High = Qitch.Dec8double(src, offset + 36);
-            res.Low = Qitch.Dec8double(src, offset + 44);
-            res.AccumulatedVolume = Qitch.Dec8double(src, offset + 183);
-            res.LastTradeTime = Qitch.Timestamp(src, offset + 60);
-            res.Tick = Qitch.Tick(src, offset + 68);
-            res.LastTradeSize = Qitch.Dec8double(src, offset + 207);
-            res.Close = Qitch.Dec8double(src, offset + 73);
-            res.TradeCount =  Qitch.Int64(src, offset + 81);
+            res.LocateCode = Qitch.Locatecode(src, offset + MarketDataDefinition.PriceDataDef.SYMBOL_OFFSET);
+            res.Last = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.LAST_OFFSET);
+            res.PreviousClose = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.PREVCLOSE_OFFSET);
+            res.Open = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.OPEN_OFFSET);
+            res.High = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.HIGH_OFFSET);
+            res.Low = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.LOW_OFFSET);
+            res.AccumulatedVolume = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.DECIMALACCUMULATEDVOLUME_OFFSET);
+            res.LastTradeTime = Qitch.Timestamp(src, offset + MarketDataDefinition.PriceDataDef.LASTTRADETIME_OFFSET);
+            res.Tick = Qitch.Tick(src, offset + MarketDataDefinition.PriceDataDef.TICK_OFFSET);
+            res.LastTradeSize = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.DECIMALLASTTRADESIZE_OFFSET);
+            res.Close = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.CLOSE_OFFSET);
+            res.TradeCount =  Qitch.Int64(src, offset + MarketDataDefinition.PriceDataDef.TRADECOUNT_OFFSET);
             res.AccumulatedPrice = null;
-            res.AccumulatedTradeValue = Qitch.Dec8double(src, offset + 89);
+            res.AccumulatedTradeValue = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.ACCUMULATEDTRADEVALUE_OFFSET);
             res.Change = Change(res);
             res.PercentageChange = PercentChange(res);
-            var flags = Qitch.Sbyte(src, offset + 97);
+            var flags = Qitch.Sbyte(src, offset + MarketDataDefinition.PriceDataDef.FLAGS_OFFSET);
             res.IsAnnualHigh = PriceDataDef.Flags.IsAnnualHigh(flags);
             res.IsAnnualLow = PriceDataDef.Flags.IsAnnualLow(flags);
-            res.Vwap = Qitch.Dec8double(src, offset + 98);
-            res.Twap = Qitch.Dec8double(src, offset + 106);
-            res.PreMarketTradeTime = Qitch.Timestamp(src, offset + 114);
-            res.PreMarketLast = Qitch.Dec8double(src, offset + 122);
-            res.PreMarketVolume = Qitch.Dec8double(src, offset + 191);
-            res.PreMarketChange = Qitch.Dec8double(src, offset + 138);
+            res.Vwap = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.VWAP_OFFSET);
+            res.Twap = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.TWAP_OFFSET);
+            res.PreMarketTradeTime = Qitch.Timestamp(src, offset + MarketDataDefinition.PriceDataDef.PREMARKETTRADETIME_OFFSET);
+            res.PreMarketLast = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.PREMARKETLASTPRICE_OFFSET);
+            res.PreMarketVolume = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.DECIMALPREMARKETVOLUME_OFFSET);
+            res.PreMarketChange = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.PREMARKETCHANGE_OFFSET);
             res.PreMarketPercentChange = PreMarketPercentChange(res);
-            res.PostMarketLastTradeTime = Qitch.Timestamp(src, offset + 146);
-            res.PostMarketLast = Qitch.Dec8double(src, offset + 154);
-            res.PostMarketVolume = Qitch.Dec8double(src, offset + 199);
-            res.PostMarketChange = Qitch.Dec8double(src, offset + 170);
+            res.PostMarketLastTradeTime = Qitch.Timestamp(src, offset + MarketDataDefinition.PriceDataDef.POSTMARKETTRADETIME_OFFSET);
+            res.PostMarketLast = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.POSTMARKETLASTPRICE_OFFSET);
+            res.PostMarketVolume = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.DECIMALPOSTMARKETVOLUME_OFFSET);
+            res.PostMarketChange = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.POSTMARKETCHANGE_OFFSET);
             res.PostMarketPercentChange = PostMarketPercentChange(res);
-            res.LastTradeExcode = Qitch.Excode(src, offset + 178);
-            res.CurrencyID = Qitch.Currencyid(src, offset + 215);
-            res.VwapVolume = Qitch.Dec8double(src, offset + 218);
+            res.LastTradeExcode = Qitch.Excode(src, offset + MarketDataDefinition.PriceDataDef.LASTTRADE_EXCODE_OFFSET);
+            res.CurrencyID = Qitch.Currencyid(src, offset + MarketDataDefinition.PriceDataDef.CURRENCYID_OFFSET);
+            res.VwapVolume = Qitch.Dec8double(src, offset + MarketDataDefinition.PriceDataDef.VWAPVOLUME_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 2;
+            return MarketDataDefinition.PriceDataDef.TYPEID;
         }
 
         #endregion

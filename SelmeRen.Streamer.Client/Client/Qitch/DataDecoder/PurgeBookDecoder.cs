@@ -18,7 +18,7 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
 
         public int Type()
         {
-            return 6;
+            return MarketDataDefinition.PurgeBookDef.TYPEID;
         }
 
         #endregion

@@ -14,11 +14,11 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
 
 		public StreamMessage Decode(byte[] src, int offset, int length) 
 		{
-			return new SymbolInfo(){Symbol=Qitch.Symbol(src, offset), LocateCode=(Qitch.Locatecode(src, offset + 26)), Excode=Qitch.Excode(src, offset + 30), InstrumentType=Qitch.Instrumenttype(src, offset + 35), CurrencyId=Qitch.Currencyid(src, offset + 36), HaltStatus=(Qitch.Sbyte(src, offset + 39)), HaltIndicator=(Qitch.Sbyte(src, offset + 40)), RegSHOStatus=Qitch.Asciichar(src, offset + 41), Pqe=(Qitch.Sbyte(src, offset + 42) > 0), CaveatEmptor=(Qitch.Sbyte(src, offset + 43) > 0), BoardLotsize=(Qitch.Int32(src, offset + 44)), };
+			return new SymbolInfo(){Symbol=Qitch.Symbol(src, offset), LocateCode=(Qitch.Locatecode(src, offset + MarketDataDefinition.SymbolInfoDef.LOCATECODE_OFFSET)), Excode=Qitch.Excode(src, offset + MarketDataDefinition.SymbolInfoDef.EXCODE_OFFSET), InstrumentType=Qitch.Instrumenttype(src, offset + MarketDataDefinition.SymbolInfoDef.INSTRUMENTTYPE_OFFSET), CurrencyId=Qitch.Currencyid(src, offset + MarketDataDefinition.SymbolInfoDef.CURRENCYID_OFFSET), HaltStatus=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolInfoDef.HALTSTATUS_OFFSET)), HaltIndicator=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolInfoDef.HALTINDICATOR_OFFSET)), RegSHOStatus=Qitch.Asciichar(src, offset + MarketDataDefinition.SymbolInfoDef.REGSHOSTATUS_OFFSET), Pqe=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolInfoDef.PQE_OFFSET) > 0), CaveatEmptor=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolInfoDef.CAVEATEMPTOR_OFFSET) > 0), BoardLotsize=(Qitch.Int32(src, offset + MarketDataDefinition.SymbolInfoDef.BOARDLOTSIZE_OFFSET)), };
 		}
 		public int Type() 
 		{
-			return 10;
+			return MarketDataDefinition.SymbolInfoDef.TYPEID;
 		}
 	}
 }

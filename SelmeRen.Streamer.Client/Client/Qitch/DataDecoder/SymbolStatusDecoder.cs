@@ -14,11 +14,11 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
 
 		public StreamMessage Decode(byte[] src, int offset, int length) 
 		{
-			return new SymbolStatus(){LocateCode=(Qitch.Locatecode(src, offset)), HaltStatus=(Qitch.Sbyte(src, offset + 4)), HaltIndicator=(Qitch.Sbyte(src, offset + 5)), RegSHOStatus=Qitch.Asciichar(src, offset + 6), ClosingCalculatedPrice=(Qitch.Dec8double(src, offset + 7)), EffectiveTime=Qitch.Timestamp(src, offset + 15), OpeningTime=Qitch.Timestamp(src, offset + 23), Note=Qitch.Note(src, offset + 31), Symbol=Qitch.Symbol(src, offset + 81), };
+			return new SymbolStatus(){LocateCode=(Qitch.Locatecode(src, offset)), HaltStatus=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolStatusDef.HALTSTATUS_OFFSET)), HaltIndicator=(Qitch.Sbyte(src, offset + MarketDataDefinition.SymbolStatusDef.HALTINDICATOR_OFFSET)), RegSHOStatus=Qitch.Asciichar(src, offset + MarketDataDefinition.SymbolStatusDef.REGSHOSTATUS_OFFSET), ClosingCalculatedPrice=(Qitch.Dec8double(src, offset + MarketDataDefinition.SymbolStatusDef.CLOSINGCALCULATEDPRICE_OFFSET)), EffectiveTime=Qitch.Timestamp(src, offset + MarketDataDefinition.SymbolStatusDef.EFFECTIVETIME_OFFSET), OpeningTime=Qitch.Timestamp(src, offset + MarketDataDefinition.SymbolStatusDef.OPENINGTIME_OFFSET), Note=Qitch.Note(src, offset + MarketDataDefinition.SymbolStatusDef.NOTE_OFFSET), Symbol=Qitch.Symbol(src, offset + MarketDataDefinition.SymbolStatusDef.SYMBOL_OFFSET), };
 		}
 		public int Type() 
 		{
-			return 11;
+			return MarketDataDefinition.SymbolStatusDef.TYPEID;
 		}
 	}
 }

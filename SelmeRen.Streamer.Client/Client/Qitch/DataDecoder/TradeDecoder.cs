@@ -14,11 +14,11 @@ namespace SelmeRen.Streamer.Client.Qitch.DataDecoder
 
 		public StreamMessage Decode(byte[] src, int offset, int length) 
 		{
-			return new Trade(){Timestamp=Qitch.Timestamp(src, offset), LocateCode=(Qitch.Locatecode(src, offset + 8)), Price=(Qitch.Dec8double(src, offset + 12)), Size=(Qitch.Dec8double(src, offset + 72)), Indicator=Qitch.Asciichar(src, offset + 24), Tick=Qitch.Tick(src, offset + 25), AccumulatedVolume=(Qitch.Dec8double(src, offset + 80)), SequenceNumber=(Qitch.Int32(src, offset + 34)), Flags=(Qitch.Int32(src, offset + 38)), BuyerId=Qitch.Mmid(src, offset + 42), SellerId=Qitch.Mmid(src, offset + 46), RangeIndicator=Qitch.Rangeindicator(src, offset + 50), MatchId=(Qitch.Int64(src, offset + 51)), Vwap=(Qitch.Dec8double(src, offset + 59)), Excode=Qitch.Excode(src, offset + 67), };
+			return new Trade(){Timestamp=Qitch.Timestamp(src, offset), LocateCode=(Qitch.Locatecode(src, offset + MarketDataDefinition.TradeDef.SYMBOL_OFFSET)), Price=(Qitch.Dec8double(src, offset + MarketDataDefinition.TradeDef.PRICE_OFFSET)), Size=(Qitch.Dec8double(src, offset + MarketDataDefinition.TradeDef.DECIMALSIZE_OFFSET)), Indicator=Qitch.Asciichar(src, offset + MarketDataDefinition.TradeDef.INDICATOR_OFFSET), Tick=Qitch.Tick(src, offset + MarketDataDefinition.TradeDef.TICK_OFFSET), AccumulatedVolume=(Qitch.Dec8double(src, offset + MarketDataDefinition.TradeDef.DECIMALACCUMULATEDVOLUME_OFFSET)), SequenceNumber=(Qitch.Int32(src, offset + MarketDataDefinition.TradeDef.SEQUENCENUMBER_OFFSET)), Flags=(Qitch.Int32(src, offset + MarketDataDefinition.TradeDef.FLAGS_OFFSET)), BuyerId=Qitch.Mmid(src, offset + MarketDataDefinition.TradeDef.BUYERMMID_OFFSET), SellerId=Qitch.Mmid(src, offset + MarketDataDefinition.TradeDef.SELLERMMID_OFFSET), RangeIndicator=Qitch.Rangeindicator(src, offset + MarketDataDefinition.TradeDef.RANGEINDICATOR_OFFSET), MatchId=(Qitch.Int64(src, offset + MarketDataDefinition.TradeDef.MATCHID_OFFSET)), Vwap=(Qitch.Dec8double(src, offset + MarketDataDefinition.TradeDef.VWAP_OFFSET)), Excode=Qitch.Excode(src, offset + MarketDataDefinition.TradeDef.EXCODE_OFFSET), };
 		}
 		public int Type() 
 		{
-			return 3;
+			return MarketDataDefinition.TradeDef.TYPEID;
 		}
 	}
 }

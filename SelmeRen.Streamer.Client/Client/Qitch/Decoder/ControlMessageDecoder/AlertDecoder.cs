@@ -13,17 +13,17 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             var res = new Alert();
 
             res.Symbol = Qitch.Symbol(src, offset);
-            res.Timestamp = Qitch.Timestamp(src, offset + 26);
-            res.InstrumentType = Qitch.Instrumenttype(src, offset + 34);
-            res.AlertId = Qitch.Int64(src, offset + 35);
-            res.TriggerValue = Qitch.Dec8double(src, offset + 43);
+            res.Timestamp = Qitch.Timestamp(src, offset + MarketDataDefinition.AlertDef.TIMESTAMP_OFFSET);
+            res.InstrumentType = Qitch.Instrumenttype(src, offset + MarketDataDefinition.AlertDef.INSTRUMENTTYPE_OFFSET);
+            res.AlertId = Qitch.Int64(src, offset + MarketDataDefinition.AlertDef.ALERTID_OFFSET);
+            res.TriggerValue = Qitch.Dec8double(src, offset + MarketDataDefinition.AlertDef.TRIGGERVALUE_OFFSET);
 
             return res;
         }
 
         public int Type()
         {
-            return 17;
+            return MarketDataDefinition.AlertDef.TYPEID;
         }
 
         #endregion

@@ -23,7 +23,7 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             var ctr = new MissedDataSent();
             var timestamp = Qitch.Timestamp(src, offset);
             ctr.Timestamp = timestamp == null ? 0 : (long)timestamp;
-            int? requestId = Qitch.Int32(src, offset + 8);
+            int? requestId = Qitch.Int32(src, offset + ControlMessageDefinition.MissedDataSentDef.REQUEST_ID_OFFSET);
             ctr.RequestId = requestId == null ? -1 : (int)requestId;
 
             return ctr;

@@ -25,9 +25,9 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             return new SlowConnection
             {
                 TimesExceeded = Qitch.Int32(src, offset),
-                MaxExceed = Qitch.Int32(src, offset + 4),
-                CurrentDelta = Qitch.Int32(src, offset + 8),
-                SendingRate = Qitch.Int32(src, offset + 12)
+                MaxExceed = Qitch.Int32(src, offset + ControlMessageDefinition.SlowConnectionDef.MAX_EXCEED_OFFSET),
+                CurrentDelta = Qitch.Int32(src, offset + ControlMessageDefinition.SlowConnectionDef.CURRENT_DELTA_OFFSET),
+                SendingRate = Qitch.Int32(src, offset + ControlMessageDefinition.SlowConnectionDef.SENDING_RATE_OFFSET)
             };
         }
     }

@@ -11,7 +11,7 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
 
         public int Type()
         {
-            return 109;
+            return ControlMessageDefinition.StatsResponseDef.TYPEID;
         }
 
         public SelmeRen.Streamer.Message.StreamMessage Decode(byte[] src, int offset, int length)
@@ -19,14 +19,14 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             var res = new StatsResponse();
 
             res.Code = Qitch.Int32(src, offset);
-            res.Reason = Qitch.Reason(src, offset + 4);
-            res.RequestId = Qitch.Int32(src, offset + 44);
-            res.NumberOfSubscribedSymbolsL1 = Qitch.Int32(src, offset + 48);
-            res.NumberOfAvailableSymbolsL1 = Qitch.Int32(src, offset + 52);
-            res.NumberOfSubscribedSymbolsL2 = Qitch.Int32(src, offset + 56);
-            res.NumberOfAvailableSymbolsL2 = Qitch.Int32(src, offset + 60);
-            res.NumberOfOpenedConnections = Qitch.Int32(src, offset + 64);
-            res.NumberOfAvailableConnections = Qitch.Int32(src, offset + 68);
+            res.Reason = Qitch.Reason(src, offset + ControlMessageDefinition.StatsResponseDef.REASON_OFFSET);
+            res.RequestId = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.REQUEST_ID_OFFSET);
+            res.NumberOfSubscribedSymbolsL1 = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_SUBSCRIBED_L1_OFFSET);
+            res.NumberOfAvailableSymbolsL1 = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_AVAILABLE_L1_OFFSET);
+            res.NumberOfSubscribedSymbolsL2 = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_SUBSCRIBED_L2_OFFSET);
+            res.NumberOfAvailableSymbolsL2 = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_AVAILABLE_L2_OFFSET);
+            res.NumberOfOpenedConnections = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_OPENED_CONNECTIONS);
+            res.NumberOfAvailableConnections = Qitch.Int32(src, offset + ControlMessageDefinition.StatsResponseDef.NUMBER_OF_AVAILABLE_CONNECTIONS);
 
             return res;
         }

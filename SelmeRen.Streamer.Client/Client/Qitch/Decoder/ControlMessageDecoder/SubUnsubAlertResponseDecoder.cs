@@ -14,16 +14,16 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             var res = new AlertSubUnsubResponse();
 
             res.Code = Qitch.Int32(src, offset);
-            res.Reason = Qitch.Reason(src, offset + 4);
-            res.RequestId = Qitch.Int32(src, offset + 44);
-            res.Operation = Qitch.AsciiString(src, offset + 48, 12);
+            res.Reason = Qitch.Reason(src, offset + ControlMessageDefinition.SubUnsubAlertResponseDef.REASON_OFFSET);
+            res.RequestId = Qitch.Int32(src, offset + ControlMessageDefinition.SubUnsubAlertResponseDef.REQUEST_ID_OFFSET);
+            res.Operation = Qitch.AsciiString(src, offset + ControlMessageDefinition.SubUnsubAlertResponseDef.OPERATION_OFFSET, ControlMessageDefinition.SubUnsubAlertResponseDef.FIXED_OPERATION_LENGTH);
 
             return res;
         }
 
         public int Type()
         {
-            return 118;
+            return ControlMessageDefinition.SubUnsubAlertResponseDef.TYPEID;
         }
 
         #endregion

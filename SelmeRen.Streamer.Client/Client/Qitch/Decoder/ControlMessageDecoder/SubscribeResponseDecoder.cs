@@ -13,7 +13,7 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
 
         public int Type()
         {
-            return 103;
+            return ControlMessageDefinition.SubscribeResponseDef.TYPEID;
         }
 
         public SelmeRen.Streamer.Message.StreamMessage Decode(byte[] src, int offset, int length)
@@ -21,43 +21,43 @@ namespace SelmeRen.Streamer.Client.Qitch.Decoder.ControlMessageDecoder
             var res = new SubscribeResponse();
 
             res.Code = Qitch.Int32(src, offset);
-            res.Reason = Qitch.Reason(src, offset + 4);
-            res.RequestId = Qitch.Int32(src, offset + 44);
+            res.Reason = Qitch.Reason(src, offset + ControlMessageDefinition.SubscribeResponseDef.REASON_OFFSET);
+            res.RequestId = Qitch.Int32(src, offset + ControlMessageDefinition.SubscribeResponseDef.REQUEST_ID_OFFSET);
 
             // decode subscribed entitlements
-            var numberOfEntitlements = Qitch.Int32(src, offset + 48);
+            var numberOfEntitlements = Qitch.Int32(src, offset + ControlMessageDefinition.SubscribeResponseDef.NUMBER_OF_ENTITLEMENTS_OFFSET);
 
             // decode invalid symbols
-            var numberOfInvalidSymbols = Qitch.Int32(src, offset + 56);
+            var numberOfInvalidSymbols = Qitch.Int32(src, offset + ControlMessageDefinition.SubscribeResponseDef.NUMBER_OF_INVALID_SYMBOLS_OFFSET);
 
             // decode rejected symbols
-            var numberOfRejectedSymbols = Qitch.Int32(src, offset + 52);
+            var numberOfRejectedSymbols = Qitch.Int32(src, offset + ControlMessageDefinition.SubscribeResponseDef.NUMBER_OF_REJECTED_SYMBOLS_OFFSET);
 
-            res.Subscribed = DecodeEntitlements(src, offset + 60, numberOfEntitlements);
-            res.RejectedSymbols = DecodeSymbolList(src, offset + 60 + (int)numberOfEntitlements * 28, (int)numberOfRejectedSymbols);
-            res.InvalidSymbols = DecodeSymbolList(src, offset + 60 + (int)numberOfEntitlements * 28 + (int)numberOfRejectedSymbols * 26, (int)numberOfInvalidSymbols);
+            res.Subscribed = DecodeEntitlements(src, offset + ControlMessageDefinition.SubscribeResponseDef.FIXED_LENGTH, numberOfEntitlements);
+            res.RejectedSymbols = DecodeSymbolList(src, offset + ControlMessageDefinition.SubscribeResponseDef.FIXED_LENGTH + numberOfEntitlements * Qitch.ENTITLEMENT_LENGTH, numberOfRejectedSymbols);
+            res.InvalidSymbols = DecodeSymbolList(src, offset + ControlMessageDefinition.SubscribeResponseDef.FIXED_LENGTH + numberOfEntitlements * Qitch.ENTITLEMENT_LENGTH + numberOfRejectedSymbols * Qitch.SYMBOL_LENGTH, numberOfInvalidSymbols);
 
             return res;
         }
 
         private List<StreamEntitlement> DecodeEntitlements(byte[] src, int offset, int numberOfEntitlements)
         {
-            CheckCount(src, offset, numberOfEntitlements, 28);
+            CheckCount(src, offset, numberOfEntitlements, Qitch.ENTITLEMENT_LENGTH);
             var res = new List<StreamEntitlement>(numberOfEntitlements);
             for (var i = 0; i < numberOfEntitlements; i++)
             {
-                res.Add(Qitch.Entitlement(src, offset + i * 28));
+                res.Add(Qitch.Entitlement(src, offset + i * Qitch.ENTITLEMENT_LENGTH));
             }
             return res;
         }
 
         private List<string> DecodeSymbolList(byte[] src, int offset, int numberOfSymbols)
         {
-            CheckCount(src, offset, numberOfSymbols, 26);
+            CheckCount(src, offset, numberOfSymbols, Qitch.SYMBOL_LENGTH);
             var res = new List<string>(numberOfSymbols);
             for (var i = 0; i < numberOfSymbols; i++)
             {
-                res.Add(Qitch.Symbol(src, offset + i * 26));
+                res.Add(Qitch.Symbol(src, offset + i * Qitch.SYMBOL_LENGTH));
             }
             return res;
         }

@@ -15,12 +15,12 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 
 		public int Type() 
 		{
-			return 114;
+			return ControlMessageDefinition.ExchangeSubscribeMessageDef.TYPEID;
 		}
 
 		public int Length(StreamMessage data) 
 		{
-			return 34;
+			return ControlMessageDefinition.ExchangeSubscribeMessageDef.FIXED_LENGTH;
 		}
 
 		public byte[] Encode(byte[] dst, int offset, StreamMessage data)
@@ -28,10 +28,10 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 			ExchangeSubscribeRequest msg = (ExchangeSubscribeRequest)data;
 
 			Qitch.Int32(dst, offset, msg.RequestId);
-			Qitch.Action(dst, offset + 4, msg.Action);
-			Qitch.Mimetype(dst, offset + 5, msg.Mimetype);
-			Qitch.Conflation(dst, offset + 25, msg.Conflation);
-			Qitch.Excode(dst, offset + 29, msg.Exchange);
+			Qitch.Action(dst, offset + ControlMessageDefinition.ExchangeSubscribeMessageDef.ACTION_OFFSET, msg.Action);
+			Qitch.Mimetype(dst, offset + ControlMessageDefinition.ExchangeSubscribeMessageDef.MIMETYPE_OFFSET, msg.Mimetype);
+			Qitch.Conflation(dst, offset + ControlMessageDefinition.ExchangeSubscribeMessageDef.CONFLATION_OFFSET, msg.Conflation);
+			Qitch.Excode(dst, offset + ControlMessageDefinition.ExchangeSubscribeMessageDef.EXCODE_OFFSET, msg.Exchange);
 
 			return dst;
 		}

@@ -15,12 +15,12 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 
 		public int Type() 
 		{
-			return 107;
+			return ControlMessageDefinition.FlowMessageDef.TYPEID;
 		}
 
 		public int Length(StreamMessage data) 
 		{
-			return 4;
+			return ControlMessageDefinition.FlowMessageDef.LENGTH;
 		}
 
 		public byte[] Encode(byte[] dst, int offset, StreamMessage data)

@@ -17,12 +17,12 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 
 		public int Type() 
 		{
-			return 108;
+			return ControlMessageDefinition.StatsMessageDef.TYPEID;
 		}
 
 		public int Length(StreamMessage data) 
 		{
-			return 4;
+			return ControlMessageDefinition.StatsMessageDef.LENGTH;
 		}
 
 		public byte[] Encode(byte[] dst, int offset, StreamMessage data)

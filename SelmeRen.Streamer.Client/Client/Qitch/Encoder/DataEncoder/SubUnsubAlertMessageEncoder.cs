@@ -19,20 +19,20 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 			AlertSubscribeRequest msg = (AlertSubscribeRequest)data;
 
 			Qitch.Int32(dst, offset, msg.RequestId);
-			Qitch.AsciiString(dst, offset + 4, msg.Operation, 11);
-			Qitch.Mimetype(dst, offset + 15, msg.Mimetype);
+			Qitch.AsciiString(dst, offset + ControlMessageDefinition.SubUnsubAlertMessageDef.OPERATION_OFFSET, msg.Operation, ControlMessageDefinition.SubUnsubAlertMessageDef.FIXED_OPERATION_LENGTH);
+			Qitch.Mimetype(dst, offset + ControlMessageDefinition.SubUnsubAlertMessageDef.MIMETYPE_OFFSET, msg.Mimetype);
 
 			return dst;
 		}
 
 		public int Length(StreamMessage data) 
 		{
-			return 35;
+			return ControlMessageDefinition.SubUnsubAlertMessageDef.FIXED_LENGTH;
 		}
 
 		public int Type() 
 		{
-			return 117;
+			return ControlMessageDefinition.SubUnsubAlertMessageDef.TYPEID;
 		}
 	}
 }

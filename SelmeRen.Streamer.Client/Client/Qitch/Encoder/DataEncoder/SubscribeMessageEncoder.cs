@@ -17,13 +17,13 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 
 		public int Type() 
 		{
-			return 102;
+			return ControlMessageDefinition.SubscribeMessageDef.TYPEID;
 		}
 
 		public int Length(StreamMessage data) 
 		{
 			var sub = (SubscribeRequest) data;
-			return 35 + GetSymbolsLength( sub ) + GetMarketdataTypesLength( sub );
+			return ControlMessageDefinition.SubscribeMessageDef.FIXED_LENGTH + GetSymbolsLength( sub ) + GetMarketdataTypesLength( sub );
 		}
 
 		public byte[] Encode(byte[] dst, int offset, StreamMessage data)
@@ -31,22 +31,22 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 			SubscribeRequest msg = (SubscribeRequest)data;
 
 			Qitch.Int32(dst, offset,  msg.RequestId );
-			Qitch.Action(dst, offset + 4, msg.Action );
-			Qitch.Mimetype(dst, offset + 5, msg.Mimetype );
-			Qitch.Boolean(dst, offset + 25, msg.SkipHeavyInitialLoad );
-			Qitch.Conflation(dst, offset + 26, msg.Conflation );
-			Qitch.Int32(dst, offset + 30, msg.Symbols.Length );
-			Qitch.Byte(dst, offset + 34, (byte) msg.Types.Length );
+			Qitch.Action(dst, offset + ControlMessageDefinition.SubscribeMessageDef.ACTION_OFFSET, msg.Action );
+			Qitch.Mimetype(dst, offset + ControlMessageDefinition.SubscribeMessageDef.MIMETYPE_OFFSET, msg.Mimetype );
+			Qitch.Boolean(dst, offset + ControlMessageDefinition.SubscribeMessageDef.SKIP_HEAVY_INITIAL_LOAD_OFFSET, msg.SkipHeavyInitialLoad );
+			Qitch.Conflation(dst, offset + ControlMessageDefinition.SubscribeMessageDef.CONFLATION_OFFSET, msg.Conflation );
+			Qitch.Int32(dst, offset + ControlMessageDefinition.SubscribeMessageDef.NUMBER_OF_SYMBOLS_OFFSET, msg.Symbols.Length );
+			Qitch.Byte(dst, offset + ControlMessageDefinition.SubscribeMessageDef.NUMBER_OF_TYPES_OFFSET, (byte) msg.Types.Length );
 
-			EncodeSymbols( msg, offset + 35, dst );
-			EncodeMarketdataTypes( msg, offset + 35 + GetSymbolsLength(msg), dst );
+			EncodeSymbols( msg, offset + ControlMessageDefinition.SubscribeMessageDef.FIXED_LENGTH, dst );
+			EncodeMarketdataTypes( msg, offset + ControlMessageDefinition.SubscribeMessageDef.FIXED_LENGTH + GetSymbolsLength(msg), dst );
 
 			return dst;
 		}
 
 		private int GetSymbolsLength(SubscribeRequest data) 
 		{
-			return 26 * data.Symbols.Length;
+			return Qitch.SYMBOL_LENGTH * data.Symbols.Length;
 		}
 
 		private int GetMarketdataTypesLength(SubscribeRequest data) 
@@ -58,7 +58,7 @@ namespace SelmeRen.Streamer.Client.Qitch.Encoder.DataEncoder
 		{
 			for(int i = 0; i < data.Symbols.Length; i++ ) 
 			{
-				Qitch.Symbol(dst, offset + i*26, data.Symbols[i]);
+				Qitch.Symbol(dst, offset + i*Qitch.SYMBOL_LENGTH, data.Symbols[i]);
 			}
 		}
 
