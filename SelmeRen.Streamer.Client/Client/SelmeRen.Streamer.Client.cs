@@ -48,8 +48,8 @@ namespace SelmeRen.Streamer.Client
         public SMessage.SMessage Encode(StreamMessage payload) {
             char[] b = json.Write(payload);
             smessage.Set(null /*raw*/);
-            smessage.SequenceNumber = (long?) sequence.Next();
-            smessage.Timestamp = (long?)UnixTimestamp.CurrentTimeMillis;
+            smessage.SequenceNumber = sequence.Next();
+            smessage.Timestamp = UnixTimestamp.CurrentTimeMillis;
             smessage.Id = (ushort?) 0;
             smessage.Encoding = (char?) SMessageCodec.Encoding.NONE;
             smessage.Mimetype = (char?) SMessageCodec.Mimetype.JSON;
@@ -86,7 +86,7 @@ namespace SelmeRen.Streamer.Client
                       && container.Mimetype == SMessageCodec.Mimetype.MELLETIA)
             {
                 char[] src = container.Get();
-                byte[] bytes = Convert.FromBase64CharArray(src, (int)container.PayloadOffset, (int)container.PayloadLength);
+                byte[] bytes = Convert.FromBase64CharArray(src, container.PayloadOffset, container.PayloadLength);
                 return melletia.Read(bytes);
             }
 

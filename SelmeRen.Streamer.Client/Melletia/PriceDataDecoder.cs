@@ -865,7 +865,7 @@ namespace SelmeRen.Streamer.Melletia
 
                         if (temp > 0)
                         {
-                            this.twap = this.AccumulatedPrice / (double?)this.TicVolume;
+                            this.twap = this.AccumulatedPrice / this.TicVolume;
                             this.twapvalid = true;
                         }
                     }

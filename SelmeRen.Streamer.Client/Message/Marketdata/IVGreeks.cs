@@ -21,7 +21,7 @@ namespace SelmeRen.Streamer.Message.Marketdata
 
         public double? ImpliedVolatilityChange
         {
-            get { return (double?)Math.Round(_ImpliedVolatilityChange.GetValueOrDefault(), 5); }
+            get { return Math.Round(_ImpliedVolatilityChange.GetValueOrDefault(), 5); }
             internal set { _ImpliedVolatilityChange = value; }
         }
         

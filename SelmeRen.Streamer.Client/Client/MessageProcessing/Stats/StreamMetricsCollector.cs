@@ -115,7 +115,7 @@ namespace SelmeRen.Streamer.Client.MessageProcessing.Stats
                 }
             }
             
-            double arrivalRate = (double)count;
+            double arrivalRate = count;
 
             // Calculate service rate (μ) - messages processed per second
             // μ = 1 / average_processing_time
