@@ -68,33 +68,33 @@ namespace SelmeRen.Streamer.Client.Json
         // {"message":"HEARTBEAT", "data":{:"timestamp"::1562836463574}}
         private static TypeMapping<Heartbeat> Heartbeat()
         {
-            var PTM = new TypeMapping<Heartbeat>();
+            var mapping = new TypeMapping<Heartbeat>();
 
-            PTM.New(() => new Heartbeat());
-            PTM.Long("timestamp", (t, v) => t.Timestamp = v);
+            mapping.New(() => new Heartbeat());
+            mapping.Long("timestamp", (t, v) => t.Timestamp = v);
 
-            return PTM;
+            return mapping;
         }
 
 
         // {"code":1,"reason":"message","requestId":1,"message":"CONNECT_RESPONSE","data":{"version":"1.1","reconnectThreshold":1024,"heartbeatIntervalS":5,"flowControlCheckInterval":60,"entitlements":["L1BlackBox-RT","L2BlackBox-RT"],"chainEnabled":true,"reconnectIntervalMs":500,"conflationMs":0,"rejectExcessiveConnection":false,"maxEntitlementsPerSubscription":250}}
         private static TypeMapping<ConnectResponse> ConnectResponse()
         {
-            var PTM = new TypeMapping<ConnectResponse>();
+            var mapping = new TypeMapping<ConnectResponse>();
 
-            PTM.New(() => new ConnectResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new ConnectResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            PTM.String("version", (t, v) => t.Version = v);
-            PTM.Long("flowControlCheckInterval", (t, v) => t.FlowControlCheckInterval = (int) v);
-            PTM.String("serverInstance", (t, v) => t.ServerInstance = v);
-            PTM.Long("conflationMs", (t, v) => t.ConflationMs = (int) v);
-            PTM.Bool("rejectExcessiveConnection", (t, v) => t.RejectExcessiveConnection = v);
-            PTM.Long("maxEntitlementsPerSubscription", (t, v) => t.MaxEntitlementsPerSubscription = (int) v);
+            mapping.String("version", (t, v) => t.Version = v);
+            mapping.Long("flowControlCheckInterval", (t, v) => t.FlowControlCheckInterval = (int) v);
+            mapping.String("serverInstance", (t, v) => t.ServerInstance = v);
+            mapping.Long("conflationMs", (t, v) => t.ConflationMs = (int) v);
+            mapping.Bool("rejectExcessiveConnection", (t, v) => t.RejectExcessiveConnection = v);
+            mapping.Long("maxEntitlementsPerSubscription", (t, v) => t.MaxEntitlementsPerSubscription = (int) v);
 
-            return PTM;
+            return mapping;
         }
 
 
@@ -117,23 +117,23 @@ namespace SelmeRen.Streamer.Client.Json
         // }}
         private static TypeMapping<ReconnectResponse> ReconnectResponse()
         {
-            var PTM = new TypeMapping<ReconnectResponse>();
+            var mapping = new TypeMapping<ReconnectResponse>();
 
-            PTM.New(() => new ReconnectResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new ReconnectResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            PTM.String("version", (t, v) => t.Version = v);
-            PTM.Long("flowControlCheckInterval", (t, v) => t.FlowControlCheckInterval = (int) v);
-            PTM.String("serverInstance", (t, v) => t.ServerInstance = v);
-            PTM.Long("conflationMs", (t, v) => t.ConflationMs = (int) v);
-            PTM.Bool("rejectExcessiveConnection", (t, v) => t.RejectExcessiveConnection = v);
-            PTM.Long("maxEntitlementsPerSubscription", (t, v) => t.MaxEntitlementsPerSubscription = (int) v);
-            PTM.List("entitlements", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Entitlements = v);
-            PTM.List("exchangeEntitlements", (t, v) => t.ExchangeEntitlements = v);
+            mapping.String("version", (t, v) => t.Version = v);
+            mapping.Long("flowControlCheckInterval", (t, v) => t.FlowControlCheckInterval = (int) v);
+            mapping.String("serverInstance", (t, v) => t.ServerInstance = v);
+            mapping.Long("conflationMs", (t, v) => t.ConflationMs = (int) v);
+            mapping.Bool("rejectExcessiveConnection", (t, v) => t.RejectExcessiveConnection = v);
+            mapping.Long("maxEntitlementsPerSubscription", (t, v) => t.MaxEntitlementsPerSubscription = (int) v);
+            mapping.List("entitlements", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Entitlements = v);
+            mapping.List("exchangeEntitlements", (t, v) => t.ExchangeEntitlements = v);
 
-            return PTM;
+            return mapping;
         }
         // {
         // "code":1,
@@ -151,17 +151,17 @@ namespace SelmeRen.Streamer.Client.Json
         // }}
         private static TypeMapping<SubscribeResponse> SubscribeResponse()
         {
-            var PTM = new TypeMapping<SubscribeResponse>();
+            var mapping = new TypeMapping<SubscribeResponse>();
 
-            PTM.New(() => new SubscribeResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
-            PTM.List("entitlements", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Subscribed = v);
-            PTM.List("invalidSymbols", (t, v) => t.InvalidSymbols = v );
-            PTM.List("rejectedSymbols", (t, v) => t.RejectedSymbols = v );
+            mapping.New(() => new SubscribeResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.List("entitlements", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Subscribed = v);
+            mapping.List("invalidSymbols", (t, v) => t.InvalidSymbols = v );
+            mapping.List("rejectedSymbols", (t, v) => t.RejectedSymbols = v );
 
-            return PTM;
+            return mapping;
         }
 
         // {
@@ -172,14 +172,14 @@ namespace SelmeRen.Streamer.Client.Json
         // }
         private static TypeMapping<ExchangeSubscribeResponse> ExchangeSubscribeResponse()
         {
-            var PTM = new TypeMapping<ExchangeSubscribeResponse>();
+            var mapping = new TypeMapping<ExchangeSubscribeResponse>();
 
-            PTM.New(() => new ExchangeSubscribeResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new ExchangeSubscribeResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            return PTM;
+            return mapping;
         }
 
         // {
@@ -190,14 +190,14 @@ namespace SelmeRen.Streamer.Client.Json
         // }
         private static TypeMapping<ExchangeUnsubscribeResponse> ExchangeUnsubscribeResponse()
         {
-            var PTM = new TypeMapping<ExchangeUnsubscribeResponse>();
+            var mapping = new TypeMapping<ExchangeUnsubscribeResponse>();
 
-            PTM.New(() => new ExchangeUnsubscribeResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new ExchangeUnsubscribeResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            return PTM;
+            return mapping;
         }
 
         // {
@@ -208,45 +208,45 @@ namespace SelmeRen.Streamer.Client.Json
         // }
         private static TypeMapping<NewsSubscribeResponse> NewsSubscribeResponse()
         {
-            var PTM = new TypeMapping<NewsSubscribeResponse>();
+            var mapping = new TypeMapping<NewsSubscribeResponse>();
 
-            PTM.New(() => new NewsSubscribeResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new NewsSubscribeResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            return PTM;
+            return mapping;
         }
         // {"code":1,"reason":"message","requestId":1,"message":"STATS_RESPONSE","data":{"numberOfSubscribedSymbolsL1":0,"numberOfAvailableSymbolsL1":394439,"numberOfSubscribedSymbolsL2":0,"numberOfAvailableSymbolsL2":360095,"numberOfOpenedConnections":5,"numberOfAvailableConnections":495,"numberOfSubscribedExchanges":29}}
         private static TypeMapping<StatsResponse> StatsResponse()
         {
-            var PTM = new TypeMapping<StatsResponse>();
+            var mapping = new TypeMapping<StatsResponse>();
 
-            PTM.New(() => new StatsResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new StatsResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            PTM.Long("numberOfSubscribedSymbolsL1", (t, v) => t.NumberOfSubscribedSymbolsL1 = (int) v);
-            PTM.Long("numberOfAvailableSymbolsL1", (t, v) => t.NumberOfAvailableSymbolsL1 = (int) v);
-            PTM.Long("numberOfSubscribedSymbolsL2", (t, v) => t.NumberOfSubscribedSymbolsL2 = (int) v);
-            PTM.Long("numberOfAvailableSymbolsL2", (t, v) => t.NumberOfAvailableSymbolsL2 = (int) v);
-            PTM.Long("numberOfOpenedConnections", (t, v) => t.NumberOfOpenedConnections = (int) v);
-            PTM.Long("numberOfAvailableConnections", (t, v) => t.NumberOfAvailableConnections = (int) v);
-            PTM.Long("numberOfSubscribedExchanges", (t, v) => t.NumberOfSubscribedExchanges = (int) v);
+            mapping.Long("numberOfSubscribedSymbolsL1", (t, v) => t.NumberOfSubscribedSymbolsL1 = (int) v);
+            mapping.Long("numberOfAvailableSymbolsL1", (t, v) => t.NumberOfAvailableSymbolsL1 = (int) v);
+            mapping.Long("numberOfSubscribedSymbolsL2", (t, v) => t.NumberOfSubscribedSymbolsL2 = (int) v);
+            mapping.Long("numberOfAvailableSymbolsL2", (t, v) => t.NumberOfAvailableSymbolsL2 = (int) v);
+            mapping.Long("numberOfOpenedConnections", (t, v) => t.NumberOfOpenedConnections = (int) v);
+            mapping.Long("numberOfAvailableConnections", (t, v) => t.NumberOfAvailableConnections = (int) v);
+            mapping.Long("numberOfSubscribedExchanges", (t, v) => t.NumberOfSubscribedExchanges = (int) v);
 
-            return PTM;
+            return mapping;
         }
         public static TypeMapping<StreamEntitlement> StreamEntitlement()
         {
-            var PTM = new TypeMapping<StreamEntitlement>();
+            var mapping = new TypeMapping<StreamEntitlement>();
 
-            PTM.New(() => new StreamEntitlement());
-            PTM.String("symbol", (t, v) => t.Symbol = v);
-            PTM.String("marketdatatype", (t, v) => t.Marketdatatype = ((MarketdataType) Enum.Parse(typeof(MarketdataType), v)));
-            PTM.String("entitlement", (t, v) => t.Entitlement = ((StreamEntitlementType) Enum.Parse(typeof(StreamEntitlementType), v)));
+            mapping.New(() => new StreamEntitlement());
+            mapping.String("symbol", (t, v) => t.Symbol = v);
+            mapping.String("marketdatatype", (t, v) => t.Marketdatatype = ((MarketdataType) Enum.Parse(typeof(MarketdataType), v)));
+            mapping.String("entitlement", (t, v) => t.Entitlement = ((StreamEntitlementType) Enum.Parse(typeof(StreamEntitlementType), v)));
 
-            return PTM;
+            return mapping;
         }
 
 
@@ -264,15 +264,15 @@ namespace SelmeRen.Streamer.Client.Json
             //      {"symbol":"USDKRW.FX","marketdatatype":"REALTIME","entitlement":"L2"}
             //      ]
             // }}
-            var PTM = new TypeMapping<UnsubscribeResponse>();
+            var mapping = new TypeMapping<UnsubscribeResponse>();
 
-            PTM.New(() => new UnsubscribeResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
-            PTM.List("unsubscribed", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Unsubscribed = v);
+            mapping.New(() => new UnsubscribeResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.List("unsubscribed", () => new System.Collections.Generic.List<StreamEntitlement>(), StreamEntitlement(), (t, v) => t.Unsubscribed = v);
 
-            return PTM;
+            return mapping;
         }
         private static TypeMapping<ConnectionClose> ConnectionClose()
         {
@@ -316,28 +316,28 @@ namespace SelmeRen.Streamer.Client.Json
         private static TypeMapping<AlertSubUnsubResponse> AlertSubUnsubResponse()
         {
             // {"code":1,"reason":"message","requestId":1,"message":"ALERT_REQ","data":{"code":1,"reason":"message","requestId":1,"operation":"TOP10"}}
-            var PTM = new TypeMapping<AlertSubUnsubResponse>();
+            var mapping = new TypeMapping<AlertSubUnsubResponse>();
 
-            PTM.New(() => new AlertSubUnsubResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new AlertSubUnsubResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            PTM.String("operation", (t, v) => t.Operation = v);
+            mapping.String("operation", (t, v) => t.Operation = v);
 
-            return PTM;
+            return mapping;
         }
         private static TypeMapping<AuthTokenResponse> AuthTokenResponse()
         {
             // {"code":1,"reason":"message","requestId":1,"message":"AUTH_TOKEN_RESPONSE"}
-            var PTM = new TypeMapping<AuthTokenResponse>();
+            var mapping = new TypeMapping<AuthTokenResponse>();
 
-            PTM.New(() => new AuthTokenResponse());
-            PTM.Long("code", (t, v) => t.Code = (int) v);
-            PTM.String("reason", (t, v) => t.Reason = v);
-            PTM.Long("requestId", (t, v) => t.RequestId = (int) v);
+            mapping.New(() => new AuthTokenResponse());
+            mapping.Long("code", (t, v) => t.Code = (int) v);
+            mapping.String("reason", (t, v) => t.Reason = v);
+            mapping.Long("requestId", (t, v) => t.RequestId = (int) v);
 
-            return PTM;
+            return mapping;
         }
 
     }
