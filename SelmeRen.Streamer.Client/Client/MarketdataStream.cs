@@ -253,7 +253,7 @@ namespace SelmeRen.Streamer.Client
                                                                                 
             // Open the stream and check the connet response if it has been accepted
             var connectResponse = stream.Open(uri, credentials);
-            if (connectResponse.Code != 200)
+            if (connectResponse.Code != ResponseCodes.OK_CODE)
             {
                 throw new StreamException("Open stream failed {0} {1}", connectResponse.Code, connectResponse.Reason);
             }
@@ -265,7 +265,7 @@ namespace SelmeRen.Streamer.Client
 
         private void onStreamReconnect(ConnectResponse response, string reason) {
             OnReconnect onReconnect = OnReconnect;
-            if (response.Code != 200)
+            if (response.Code != ResponseCodes.OK_CODE)
             {
                 throw new StreamException("Open stream failed {0} {1}", response.Code, response.Reason);
             }
@@ -1005,7 +1005,7 @@ namespace SelmeRen.Streamer.Client
                 {
                     combinedResponse.Code = response.Code;
                     combinedResponse.Reason = response.Reason;
-                    if (response.Code == 200)
+                    if (response.Code == ResponseCodes.OK_CODE)
                     {
                         if (response.Subscribed != null)
                         {
@@ -1079,7 +1079,7 @@ namespace SelmeRen.Streamer.Client
                 {
                     combinedResponse.Code = response.Code;
                     combinedResponse.Reason = response.Reason;
-                    if (response.Code == 200)
+                    if (response.Code == ResponseCodes.OK_CODE)
                     {
                         if (response.Unsubscribed != null)
                         {

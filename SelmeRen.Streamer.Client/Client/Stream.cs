@@ -658,7 +658,7 @@ namespace SelmeRen.Streamer.Client
             log.Debug("Received connect response. Code(Reason)={0}({1}), Version={2}, FlowControlCheckInterval={3}, ServerInstance={4}, ConflationMs={5}, RejectExcessiveConnection={6}, MaxEntitlementsPerSubscription={7}",
                 msg.Code, msg.Reason, msg.Version, msg.FlowControlCheckInterval, msg.ServerInstance, msg.ConflationMs, msg.RejectExcessiveConnection, msg.MaxEntitlementsPerSubscription);
 
-            if (msg.Code != 200)
+            if (msg.Code != ResponseCodes.OK_CODE)
             {
                 // if we get an error closing the socket after getting an error will put us into a bad state
                 try
@@ -691,7 +691,7 @@ namespace SelmeRen.Streamer.Client
 
         private void HandleConnectionCloseMessage(ConnectionClose msg)
         {
-            if (msg.Code != 200)
+            if (msg.Code != ResponseCodes.OK_CODE)
             {
                 CallOnError(new StreamException("Server requested connection close. Reason {0} {1}", msg.Code, msg.Reason));
             }
@@ -714,7 +714,7 @@ namespace SelmeRen.Streamer.Client
             log.Debug("Received re-connect response. Code(Reason)={0}({1}), Version={2}, FlowControlCheckInterval={3}, ServerInstance={4}, ConflationMs={5}, RejectExcessiveConnection={6}, MaxEntitlementsPerSubscription={7}, ResubscribedSymbols={8}, ResubscribedExchanges={9}",
                       msg.Code, msg.Reason, msg.Version, msg.FlowControlCheckInterval, msg.ServerInstance, msg.ConflationMs, msg.RejectExcessiveConnection, msg.MaxEntitlementsPerSubscription, (msg.Entitlements != null ? msg.Entitlements.Count : 0 ), (msg.ExchangeEntitlements != null ? msg.ExchangeEntitlements.Count : 0 ));
 
-            if (msg.Code == 450)
+            if (msg.Code == ResponseCodes.TOSLOW_CODE)
             {
                 _isReconnect = false;
                 log.Debug("Received a to slow connection response. Another reconnection won't be attempted");
@@ -899,7 +899,7 @@ namespace SelmeRen.Streamer.Client
                     }
 
                     //The only time a reconnect will not return an exception is if the server accepts the reconnection
-                    if (reconnectResponse != null && reconnectResponse.Code == 200)
+                    if (reconnectResponse != null && reconnectResponse.Code == ResponseCodes.OK_CODE)
                     {
                         log.Debug("Successfully reconnected");
                         break;
@@ -907,7 +907,7 @@ namespace SelmeRen.Streamer.Client
                     Close(); // the next attempt reopens a closed stream
                 }
 
-                if (reconnectResponse != null && reconnectResponse.Code == 200)
+                if (reconnectResponse != null && reconnectResponse.Code == ResponseCodes.OK_CODE)
                 {
                     try
                     {

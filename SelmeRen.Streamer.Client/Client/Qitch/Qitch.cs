@@ -266,7 +266,7 @@ namespace SelmeRen.Streamer.Client.Qitch
         return new SelmeRen.Streamer.Message.Control.StreamEntitlement {
           Symbol = Symbol ( src, offset ),
           Marketdatatype = Marketdatatype ( src, offset + SYMBOL_LENGTH ),
-          Entitlement = Entitlementtype ( src, offset + SYMBOL_LENGTH + 1 )
+          Entitlement = Entitlementtype ( src, offset + SYMBOL_LENGTH + MARKETDATATYPE_LENGTH )
         };
       }
 
