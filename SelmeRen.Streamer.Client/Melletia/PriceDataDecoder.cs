@@ -687,9 +687,7 @@ namespace SelmeRen.Streamer.Melletia
                 {
                     if (this.PrevClose != null)
                     {
-                        double? temp = PrevClose;
-
-                        if (temp > 0.0)
+                        if (this.PrevClose > 0.0)
                         {
                             this.percentagechange = (float)(((this.Last - this.PrevClose)
                                 / this.PrevClose) * 100);
@@ -745,9 +743,7 @@ namespace SelmeRen.Streamer.Melletia
                 {
                     if (this.Close != null)
                     {
-                        double? temp = Close;
-
-                        if (temp > 0.0)
+                        if (this.Close > 0.0)
                         {
                             this.pre_percentagechange = (float)(((this.PreLast - this.Close)
                                 / this.Close) * 100);
@@ -757,9 +753,7 @@ namespace SelmeRen.Streamer.Melletia
 
                     if (!this.pre_percentagechangevalid && this.PrevClose != null)
                     {
-                        double? temp = PrevClose;
-
-                        if (temp > 0.0)
+                        if (this.PrevClose > 0.0)
                         {
                             this.pre_percentagechange = (float)(((this.PreLast - this.PrevClose)
                                 / this.PrevClose) * 100);
@@ -806,9 +800,7 @@ namespace SelmeRen.Streamer.Melletia
                 {
                     if (this.Last != null)
                     {
-                        double? temp = Last;
-
-                        if (temp > 0.0)
+                        if (this.Last > 0.0)
                         {
                             this.post_percentagechange = (float)(((this.PostLast - this.Last)
                                 / this.Last) * 100);
@@ -834,9 +826,7 @@ namespace SelmeRen.Streamer.Melletia
                 {
                     if (this.VwapVolume != null)
                     {
-                        double? temp = VwapVolume;
-
-                        if (temp > 0.0)
+                        if (this.VwapVolume > 0.0)
                         {
                             this.vwap = this.VwapTradeValue / this.VwapVolume;
                             this.vwapvalid = true;
@@ -861,9 +851,7 @@ namespace SelmeRen.Streamer.Melletia
                 {
                     if (this.TicVolume != null)
                     {
-                        long? temp = TicVolume;
-
-                        if (temp > 0)
+                        if (this.TicVolume > 0)
                         {
                             this.twap = this.AccumulatedPrice / this.TicVolume;
                             this.twapvalid = true;

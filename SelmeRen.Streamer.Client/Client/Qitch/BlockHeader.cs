@@ -10,9 +10,9 @@ namespace SelmeRen.Streamer.Client.Qitch
         public const int LENGTH = 8;
         public static byte[] Length(byte[] dst, int offset, int val) 
         {
-            ushort temp = System.Convert.ToUInt16(val);
-            dst[offset] = (byte)(temp >> 8);
-            dst[offset + 1] = (byte)temp;
+            ushort length = System.Convert.ToUInt16(val);
+            dst[offset] = (byte)(length >> 8);
+            dst[offset + 1] = (byte)length;
 
             return dst;
         }
