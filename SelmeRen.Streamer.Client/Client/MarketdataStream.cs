@@ -493,7 +493,7 @@ namespace SelmeRen.Streamer.Client
             request.Exchange = exchange;
             request.Action = ActionType.SUBSCRIBE;
             request.Mimetype = format;
-            if (options.Conflation != null) {
+            if (options != null && options.Conflation != null) {
                 request.Conflation = options.Conflation;
             }
             return (ExchangeSubscribeResponse) stream.Send(request);
@@ -519,7 +519,7 @@ namespace SelmeRen.Streamer.Client
             request.Exchange = exchange;
             request.Action = ActionType.SUBSCRIBE;
             request.Mimetype = format;
-            if (options.Conflation != null) {
+            if (options != null && options.Conflation != null) {
             request.Conflation = options.Conflation;
             }
             return Task<ExchangeSubscribeResponse>.Factory.StartNew(() =>
@@ -1003,8 +1003,11 @@ namespace SelmeRen.Streamer.Client
             {
                 if (response != null)
                 {
-                    combinedResponse.Code = response.Code;
-                    combinedResponse.Reason = response.Reason;
+                    if (combinedResponse.Code == 0 || combinedResponse.Code == ResponseCodes.OK_CODE) // a failed request's code stays
+                    {
+                        combinedResponse.Code = response.Code;
+                        combinedResponse.Reason = response.Reason;
+                    }
                     if (response.Code == ResponseCodes.OK_CODE)
                     {
                         if (response.Subscribed != null)
@@ -1077,8 +1080,11 @@ namespace SelmeRen.Streamer.Client
             {
                 if (response != null)
                 {
-                    combinedResponse.Code = response.Code;
-                    combinedResponse.Reason = response.Reason;
+                    if (combinedResponse.Code == 0 || combinedResponse.Code == ResponseCodes.OK_CODE) // a failed request's code stays
+                    {
+                        combinedResponse.Code = response.Code;
+                        combinedResponse.Reason = response.Reason;
+                    }
                     if (response.Code == ResponseCodes.OK_CODE)
                     {
                         if (response.Unsubscribed != null)

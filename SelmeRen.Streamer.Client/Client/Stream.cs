@@ -809,7 +809,7 @@ namespace SelmeRen.Streamer.Client
             catch (Exception oe)
             {
                 log.Warn("On error callback threw an exception. Reason {0}: {1}", oe.GetType().Name, oe.Message);
-                log.Debug(e, "On error callback threw an exeption");
+                log.Debug(oe, "On error callback threw an exeption");
             }
         }
 
@@ -907,7 +907,7 @@ namespace SelmeRen.Streamer.Client
                     Close(); // the next attempt reopens a closed stream
                 }
 
-                if (reconnectResponse != null && reconnectResponse.Code == ResponseCodes.OK_CODE)
+                if (reconnectResponse != null && reconnectResponse.Code == ResponseCodes.OK_CODE && reconnectCallBack != null)
                 {
                     try
                     {

@@ -85,7 +85,7 @@ namespace SelmeRen.Streamer.Json
 			{
 				throw new JsonMappingException ("Invalid json input");
 			}
-			if (json.Type != JsonElement.JsonElementType.MEMBER || json.ValueType != ValueType.STRING)
+			if (json.Type != JsonElement.JsonElementType.MEMBER || json.Name.Value != typeidmembername || json.ValueType != ValueType.STRING)
 			{
 				throw new JsonMappingException ("Expected first member to be '{0}':{1} but was '{2}':{3}", typeidmembername, ValueType.STRING, json.Name.Value, json.ValueType);
 			}

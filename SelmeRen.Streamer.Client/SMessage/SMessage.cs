@@ -86,6 +86,7 @@ namespace SelmeRen.Streamer.SMessage
             encoding = Char(fields[4]);
             mimetype = Char(fields[5]);
             payloadOffset = start;
+            payload = new ArraySegment<char>(raw, start, raw.Length - start).ToArray(); // kept for a Get after a field is changed
         }
 
         /// <summary>

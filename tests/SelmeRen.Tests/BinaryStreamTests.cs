@@ -126,10 +126,13 @@ namespace SelmeRen.Tests
         }
 
         [Fact]
-        public void BlockSequenceWithTheHighBitSetReadsAsUnsigned()
+        public void BlockLengthAndSequenceWithTheHighBitSetAreUnsigned()
         {
             IWrappedMessage message = Assert.Single(new QitchDecoder(4096).Decode(Wire.Block(0x80000001L, Wire.Message(101, Heartbeat(1)))));
             Assert.Equal(0x80000001L, message.Sequencenumber());
+
+            byte[] header = BlockHeader.Sequence(BlockHeader.Length(new byte[BlockHeader.LENGTH], 0, 40000), 0, 0x80000001L);
+            Assert.Equal(new long[] { 40000, 0x80000001L }, new long[] { BlockHeader.Length(header, 0), BlockHeader.Sequence(header, 0) });
         }
 
         [Fact]

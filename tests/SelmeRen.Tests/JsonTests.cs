@@ -6,6 +6,7 @@ using System.Threading;
 using SelmeRen.Streamer.Client.Auth;
 using SelmeRen.Streamer.Client.Json;
 using SelmeRen.Streamer.Json;
+using SelmeRen.Streamer.Json.Parser;
 using SelmeRen.Streamer.Message.Control;
 using Xunit;
 
@@ -30,6 +31,34 @@ namespace SelmeRen.Tests
             reader.Add("F", new Fields());
             Dictionary<string, object> fields = (Dictionary<string, object>)reader.Read("{\"@T\":\"F\",\"more\":{\"a\":1},\"list\":[1],\"name\":\"x\"}".ToCharArray(), 0);
             Assert.Equal("x", fields["name"]);
+        }
+
+        [Fact]
+        public void TruncatedOrTrailingInputAndFirstMembersOtherThanTheTypeIdAreRefused()
+        {
+            foreach (string json in new[] { "{\"@T\":\"C3\",\"code\":200,\"reason\":\"OK\"", "{\"@T\":\"C3\",\"reason\":\"O",
+                "{\"@T\":\"C3\",\"code\":", "{\"@T\":\"C3\",\"code\":200}x" })
+            {
+                Assert.Throws<JsonParseException>(() => new StreamMessageJsonReader().Read(json.ToCharArray(), 0));
+            }
+
+            JsonReader reader = new JsonReader { TypeIdMemberName = "@T" };
+            reader.Add("F", new Fields());
+            Assert.Throws<JsonMappingException>(() => reader.Read("{\"name\":\"F\"}".ToCharArray(), 0));
+        }
+
+        [Fact]
+        public void NumbersParseToTheEndOfTheirBufferAndPastLongRangeAreRefused()
+        {
+            Assert.Equal(12, Number("12").Long);
+            Assert.Equal(0.123456789012345678, Number("0.1234567890123456789").Double, 15);
+            Assert.Throws<JsonParseException>(() => Number("12345678901234567890"));
+            Assert.Throws<JsonParseException>(() => Number("9999999999999999999"));
+        }
+
+        private static Number Number(string text)
+        {
+            return new NumberValue().Set(text.ToCharArray(), 0, text.Length).Value;
         }
 
         private class Fields : JsonReader.Mapping

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using SelmeRen.Streamer.Client;
+using SelmeRen.Streamer.Client.MessageProcessing;
 using SelmeRen.Streamer.Client.MessageProcessing.Stats;
 using SelmeRen.Streamer.Logging;
 using SelmeRen.Streamer.Message;
@@ -54,6 +55,30 @@ namespace SelmeRen.Tests
                 }
                 stream.Close();
             }
+        }
+
+        [Fact]
+        public void QueuedProcessingStoppedAndStartedAgainHasOneWorker()
+        {
+            ConcurrentDictionary<int, bool> workers = new ConcurrentDictionary<int, bool>();
+            int processed = 0;
+            AsynchronousMessageProcessor processor = new AsynchronousMessageProcessor(message =>
+            {
+                workers[Thread.CurrentThread.ManagedThreadId] = true;
+                Thread.Sleep(50);
+                Interlocked.Increment(ref processed);
+            }, 100, false);
+            processor.Start();
+            processor.Stop();
+            processor.Start();
+            for (int i = 0; i < 20; i++)
+            {
+                processor.HandleMessage(new Heartbeat());
+            }
+
+            Assert.True(StandIn.Until(() => processed == 20));
+            processor.Stop();
+            Assert.Single(workers);
         }
 
         [Fact]

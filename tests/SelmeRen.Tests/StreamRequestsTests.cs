@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using SelmeRen.Streamer.Client;
@@ -26,7 +27,7 @@ namespace SelmeRen.Tests
                 stream.OnMessage = received.Enqueue;
                 MarketdataStream.ExchangeSubscriptionOptions options = new MarketdataStream.ExchangeSubscriptionOptions();
 
-                Assert.Equal(200, stream.SubscribeExchange("NSD", options).Code);
+                Assert.Equal(200, stream.SubscribeExchange("NSD", null).Code);
                 Assert.True(StandIn.Until(() => received.OfType<Trade>().Count() >= 2));
                 Assert.All(received.OfType<Trade>(), t => Assert.Equal("AAPL", t.Symbol));
                 Trade trade = received.OfType<Trade>().First();
@@ -40,7 +41,7 @@ namespace SelmeRen.Tests
                 Assert.Equal(200, stream.UnsubscribeExchange("NSD", options).Code);
                 Assert.True(StandIn.Stopped(() => received.OfType<Trade>().Count()));
 
-                Assert.Equal(200, stream.SubscribeExchangeAsync("NYE", options).Result.Code);
+                Assert.Equal(200, stream.SubscribeExchangeAsync("NYE", null).Result.Code);
                 Assert.True(StandIn.Until(() => received.OfType<Trade>().Any(t => t.Symbol == "IBM")));
                 Assert.Equal(200, stream.UnsubscribeExchangeAsync("NYE", options).Result.Code);
                 stream.Close();
@@ -92,6 +93,26 @@ namespace SelmeRen.Tests
                 Assert.Equal("NSDQ", order.MarketMakerId);
                 Assert.Equal(3, stream.GetSessionStats().NumberOfSubscribedSymbolsL2);
                 stream.Close();
+            }
+        }
+
+        [Fact]
+        public void CombinedResponsesKeepTheCodeOfAFailedRequest()
+        {
+            foreach (string name in new[] { "SubscribeMessageTracker", "UnsubscribeMessageTracker" })
+            {
+                Type tracker = typeof(MarketdataStream).GetNestedType(name, BindingFlags.NonPublic);
+                object combined = Activator.CreateInstance(tracker);
+                MethodInfo combine = tracker.GetMethod("CombineResponse");
+                foreach (int code in new[] { 200, 503, 200 })
+                {
+                    ResponseMessage response = (ResponseMessage)Activator.CreateInstance(combine.GetParameters()[0].ParameterType);
+                    response.Code = code;
+                    response.Reason = code == 200 ? "OK" : "Unavailable";
+                    combine.Invoke(combined, new object[] { response });
+                }
+                ResponseMessage result = (ResponseMessage)tracker.GetMethod("getCombinedResponse").Invoke(combined, null);
+                Assert.Equal(new object[] { 503, "Unavailable" }, new object[] { result.Code, result.Reason });
             }
         }
 

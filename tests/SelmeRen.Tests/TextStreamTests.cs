@@ -189,6 +189,9 @@ namespace SelmeRen.Tests
             Assert.Equal(SMessageCodec.Mimetype.JSON, parsed.Mimetype);
             Assert.Equal("{\"@T\":\"C12\",\"id\":0}", new string(parsed.Get(), parsed.PayloadOffset, parsed.PayloadLength));
             Assert.Equal(built.PayloadOffset, parsed.PayloadOffset);
+
+            parsed.SequenceNumber = 13;
+            Assert.Equal("D|13|1700000000000|3|N|J|{\"@T\":\"C12\",\"id\":0}", new string(parsed.Get()));
         }
     }
 }

@@ -68,9 +68,10 @@ namespace SelmeRen.Streamer.Client.Auth
 			req.ContentLength = jsonBytes.Length;
 
 			// Send to request
-			System.IO.Stream requestStream = req.GetRequestStream();
-			requestStream.Write(jsonBytes, 0, jsonBytes.Length);
-			requestStream.Close();
+			using (System.IO.Stream requestStream = req.GetRequestStream())
+			{
+				requestStream.Write(jsonBytes, 0, jsonBytes.Length);
+			}
 			
 			
 			req.Timeout = this.Timeout;

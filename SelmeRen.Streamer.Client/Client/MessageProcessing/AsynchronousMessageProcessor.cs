@@ -49,8 +49,12 @@ namespace SelmeRen.Streamer.Client.MessageProcessing
             {
                 // waiting for the messages in the queue to be processed
             }
-            messageProcessor = null;
             isStreamRunning = false;
+            if (messageProcessor != null && messageProcessor != Thread.CurrentThread)
+            {
+                messageProcessor.Join(); // so a Start after this has the only worker
+            }
+            messageProcessor = null;
         }
 
         public override void HandleMessage(Message.StreamMessage message)

@@ -19,7 +19,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 
         public static int Length(byte[] src, int offset)
         {
-            return Bytes.Getshort(src, offset);
+            return (ushort)Bytes.Getshort(src, offset);
         }
 
         public static byte[] Messagecount(byte[] dst, int offset, int val) 
@@ -44,7 +44,7 @@ namespace SelmeRen.Streamer.Client.Qitch
 
        public static byte[] Sequence(byte[] dst, int offset, long val)
         {
-            return Qitch.UInt32(dst, offset + SEQUENCE_OFFSET, System.Convert.ToInt32(val));
+            return Qitch.UInt32(dst, offset + SEQUENCE_OFFSET, val);
         }
 
        public static long Sequence(byte[] src, int offset)

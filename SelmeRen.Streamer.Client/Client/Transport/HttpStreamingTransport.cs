@@ -418,9 +418,10 @@ namespace SelmeRen.Streamer.Client.Transport
             }
             finally
             {
-                if (downstream != null)
+                var current = this.downstream; // read once: the reader thread sets it to null when it ends
+                if (current != null)
                 {
-                    downstream.Close();
+                    current.Close();
                 }
                 if (reader != Thread.CurrentThread)
                 {

@@ -352,6 +352,9 @@ namespace SelmeRen.Streamer.Json.Parser {
         }
 
         private void Consume(char expected) {
+            if (IsEoi()) {
+                throw new JsonParseException("Expected '{0}' at {1} but found end of input", expected, pos);
+            }
             if (c != expected) {
                 throw new JsonParseException(expected, c.Value, pos);
             }
@@ -386,11 +389,17 @@ namespace SelmeRen.Streamer.Json.Parser {
             // Invoke parser actions until it tells the parser to return, or until
             // end of document
             while (!IsEoi()) {
+                if (parsefunction == null) {
+                    throw new JsonParseException(c.Value, pos); // content after the document
+                }
                 bool doreturn = false;
                 parsefunction = parsefunction(result, ref doreturn);
                 if (doreturn) {
                     return true;
                 }
+            }
+            if (!context.IsRoot) {
+                throw new JsonParseException("Unexpected end of input at {0}", pos);
             }
             return false;
         }
@@ -434,7 +443,7 @@ namespace SelmeRen.Streamer.Json.Parser {
             result.Type = JsonElement.JsonElementType.MEMBER;
             result.Name = context.Name;
             result.ArrayIndex = context.ArrayIndex;
-            result.ValueType = JSON.PredictValueType(c.Value);
+            result.ValueType = JSON.PredictValueType(c.GetValueOrDefault()); // at the end of input, Next reports it
             result.Value = null;
             doreturn = true;
 

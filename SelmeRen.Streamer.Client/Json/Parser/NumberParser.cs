@@ -132,7 +132,7 @@ namespace SelmeRen.Streamer.Json.Parser {
             if (start >= buffer.Length) {
                 throw new ArgumentException("Start outside buffer");
             }
-            if (end >= buffer.Length) {
+            if (end > buffer.Length) {
                 throw new ArgumentException("End outside buffer");
             }
 
@@ -183,6 +183,9 @@ namespace SelmeRen.Streamer.Json.Parser {
             }
 
             while (IsDigit()) {
+                if (integrallen == integer.Length) {
+                    throw new JsonParseException("Number out of range");
+                }
                 integer[integrallen++] = c.Value;
                 Consume();
             }
@@ -195,7 +198,9 @@ namespace SelmeRen.Streamer.Json.Parser {
             if (Is(DOT)) {
                 Consume();
                 while (IsDigit()) {
-                    fraction[fractionallen++] = c.Value;
+                    if (fractionallen < DECPOW.Length - 1) { // digits past the 18th are dropped: 10^18 is the largest power here
+                        fraction[fractionallen++] = c.Value;
+                    }
                     Consume();
                 }
                 if (fractionallen == 0) {
@@ -244,6 +249,10 @@ namespace SelmeRen.Streamer.Json.Parser {
             int integralc = 0;
             for (int i = integrallen - 1; i > -1; i--) {
                 integralvalue += ToByte(integer[i]) * DECPOW[integralc++];
+            }
+            if (integralvalue < 0 && (!minus || integralvalue != long.MinValue)) {
+                // 19 digits past long.MaxValue wrap negative; of those, only -9223372036854775808 is a long
+                throw new JsonParseException("Number out of range");
             }
 
             // Check different cases

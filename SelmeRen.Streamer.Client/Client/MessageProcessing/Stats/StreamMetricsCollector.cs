@@ -74,7 +74,7 @@ namespace SelmeRen.Streamer.Client.MessageProcessing.Stats
             if (!enabled) return;
             
             int index = (int)(Interlocked.Increment(ref arrivalIndex) % RING_BUFFER_SIZE);
-            messageArrivalTimes[index] = Environment.TickCount;
+            messageArrivalTimes[index] = Environment.TickCount64;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace SelmeRen.Streamer.Client.MessageProcessing.Stats
             }
 
             // Calculate arrival rate (λ) - messages per second over the last second
-            long now = Environment.TickCount;
+            long now = Environment.TickCount64;
             long windowStart = now - 1000;
             long count = 0;
             
